@@ -1,0 +1,8 @@
+namespace Services.Wallet
+{
+	enum WalletTypeEnum
+	{
+		Personal = 1,
+		Company
+	}
+}

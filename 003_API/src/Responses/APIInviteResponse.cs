@@ -1,0 +1,7 @@
+namespace API.Responses
+{
+    /// <summary>
+    /// Only the base fields come back for an invite.
+    /// </summary>
+    public class APIInviteResponse : APIBaseResponse { }
+}

@@ -1,0 +1,7 @@
+namespace API.Responses
+{
+    /// <summary>
+    /// RemindEndpoint also returns this type.
+    /// </summary>
+    public class APINoAccountSendResponse : APIBaseResponse { }
+}

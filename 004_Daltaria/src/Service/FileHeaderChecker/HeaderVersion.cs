@@ -1,0 +1,9 @@
+namespace Daltaria.Service.FileHeaderChecker
+{
+    enum HeaderVersion
+    {
+        INVALID,
+        SPCF,
+        SPCX
+    }
+}

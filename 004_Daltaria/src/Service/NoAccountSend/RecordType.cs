@@ -1,0 +1,8 @@
+namespace Daltaria.Service.NoAccountSend
+{
+    public enum RecordType
+    {
+        File,
+        Directory
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daltaria.Service.NoAccountSend
+{
+    public enum SendToStatus
+    {
+        ValidationFailed,
+        CheckEmailsFailed,
+        DecryptFailed,
+        EncryptFailed,
+        Success,
+        Fail,
+    }
+}

@@ -1,0 +1,10 @@
+using Entities.Entities;
+
+namespace Daltaria.UserInterface.DecryptWindow.Models
+{
+    public enum DecryptPages
+    {
+        Decrypt,
+        Success
+    }
+}

@@ -1,0 +1,13 @@
+using Entities.Entities;
+
+namespace Daltaria.UserInterface.EncryptWindow.Models
+{
+    public enum CryptPages
+    {
+        Share,
+        ShareSuccess,
+        Send,
+        SendSuccess,
+        PaidSend
+    }
+}

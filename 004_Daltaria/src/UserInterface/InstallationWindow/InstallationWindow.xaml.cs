@@ -1,0 +1,49 @@
+namespace Daltaria.UserInterface.InstallationWindow
+{
+    using LoginWindow;
+    using System.Threading.Tasks;
+    using System.Windows;
+
+    public partial class InstallationWindow : Window
+    {
+        public InstallationWindowModel Model = new InstallationWindowModel();
+
+        public InstallationWindow()
+        {
+            InitializeComponent();
+            DataContext = Model;
+        }
+
+        /// <summary>
+        /// Logs in, then runs first-time key setup in this window. Returns false when login is
+        /// cancelled or setup fails.
+        /// </summary>
+        public static async Task<bool> OpenAsync(LoginModeEnum loginMode = LoginModeEnum.Standard)
+        {
+            Log.File("before new LoginWindow()");
+            LoginWindow loginWindow = new LoginWindow(loginMode);
+            Log.File("before loginWindow.ShowDialog()");
+            bool? flag = loginWindow.ShowDialog();
+            // Only an explicit false cancels. A null dialog result still goes on to installation.
+            if (flag.HasValue && !flag.Value)
+            {
+                return false;
+            }
+            InstallationWindow instWindow = new InstallationWindow();
+            // The password is passed as a SecureString, and the install token comes from the login
+            // model.
+            instWindow.Model.Keys.Password = loginWindow._passwordBox.SecurePassword;
+            instWindow.Model.AuthToken = loginWindow.Model.InstallAuthToken;
+            instWindow.Show();
+            bool succInstall = await instWindow.Model.InstallAsync();
+            if (!succInstall)
+            {
+                MessageBox.Show($"{instWindow.Model.ErrorMessage}\n\nSpróbuj ponownie.");
+                instWindow.Close();
+                return false;
+            }
+            instWindow.Close();
+            return true;
+        }
+    }
+}

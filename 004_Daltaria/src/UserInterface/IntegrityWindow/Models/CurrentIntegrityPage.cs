@@ -1,0 +1,11 @@
+namespace Daltaria.UserInterface.IntegrityWindow.Models
+{
+    public enum CurrentIntegrityPage
+    {
+        Password,
+        IntegrityCheck,
+        Success,
+        Fail,
+        Summary
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daltaria.UserInterface.LoginWindow
+{
+    public enum LoginModeEnum
+    {
+        Standard,
+        AdminUpdate,
+        ReAuth
+    }
+}
