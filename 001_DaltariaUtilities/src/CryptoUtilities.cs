@@ -9,6 +9,9 @@ namespace Daltaria.Utilities
 {
     public static class CryptoUtilities
     {
+        public const int KEY_SIZE = 32;
+        public const int NONCE_SIZE = 12;
+
         /// <summary>
         /// Returns a new array of exactly size bytes from the OS cryptographic generator; a
         /// negative size throws before any bytes are drawn.

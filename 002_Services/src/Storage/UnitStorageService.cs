@@ -60,15 +60,14 @@ namespace Services.Storage
 
         public static void Process()
         {
-            // The async lambdas are not awaited, so Process returns before any file has been
-            // handled.
-            RegisteredUnitStorages.AsParallel().ForAll(async x =>
+            // Each handler is waited for, so Process returns once every file has been handled.
+            RegisteredUnitStorages.AsParallel().ForAll(x =>
             {
                 // The file list is taken once up front, so files the handler deletes are not
                 // visited again.
                 foreach (var file_path in Directory.EnumerateFiles(x.Item1).ToList())
                 {
-                    try { await x.Item2(file_path); }
+                    try { x.Item2(file_path).Wait(); }
                     catch (Exception) { }
                 }
             });

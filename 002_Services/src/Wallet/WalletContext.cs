@@ -1,6 +1,5 @@
 using API.Endpoints;
 using API.Responses;
-using Enums.API.Response;
 using Services.NotifyHandler;
 
 using System;
