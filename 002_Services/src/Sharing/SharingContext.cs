@@ -68,6 +68,7 @@ namespace Services.Sharing
 					if (downloadKeysResponse.Success)
 					{
 						IEnumerable<KeyInstance> keysWithoutProblems = downloadKeysResponse.Keys.Where(x => x.Action.Equals(ShareProblemEnum.NoProblem));
+						ProblemList.AddRange(downloadKeysResponse.Keys.Where(x => !x.Action.Equals(ShareProblemEnum.NoProblem)).Select(x => new Tuple<string, ShareProblemEnum>(x.Email, x.Action)));
 
 						//Add personal keys
 						foreach (var key in keysWithoutProblems.Where(x => CanNotEncryptFor.Contains(x.Email)).Where(x => !string.IsNullOrEmpty(x.PersonalPubKey)))
