@@ -1,4 +1,3 @@
-using Enums.Application;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -11,7 +10,6 @@ using System.Reflection;
 using System.Windows.Controls;
 using Daltaria.UserInterface;
 using System.IO;
-using Utilities.IO;
 using System.Windows.Threading;
 using Services.Storage;
 using Daltaria.UserInterface.DecryptWindow;

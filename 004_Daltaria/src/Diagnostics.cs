@@ -1,4 +1,3 @@
-using Enums.Application;
 using System;
 using System.Configuration;
 using System.Threading.Tasks;
@@ -16,7 +15,7 @@ namespace Daltaria
             Log.File("Startup. args.length: {0}; cmdline: {1}",
                      args.Length, Environment.CommandLine);
 
-            TaskEx.Run(() =>
+            Task.Run(() =>
             {
                 Log.File("Startup. app.Version: {0} ({1}), System: {2}, Settings: {3}",
                      Application.Version, Build.Name, WindowsVersion(), SettingsLocation());
@@ -48,7 +47,7 @@ namespace Daltaria
 
         public static async Task<string> HardwareInfoAsync()
         {
-            string hwInfo = await TaskEx.Run(() =>
+            string hwInfo = await Task.Run(() =>
             {
                 var list = new List<string>();
 
@@ -78,7 +77,7 @@ namespace Daltaria
 
         public static async Task<string> SoftwareListAsync()
         {
-            string hwInfo = await TaskEx.Run(() =>
+            string hwInfo = await Task.Run(() =>
             {
                 var list = new List<string>();
 

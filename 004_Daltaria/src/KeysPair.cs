@@ -1,5 +1,3 @@
-using API.User;
-using Enums.User.Key;
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -36,7 +34,7 @@ namespace Daltaria
 
         public async Task GenerateAsync()
         {
-            await TaskEx.Run(() =>
+            await Task.Run(() =>
             {
                 Generate();
             });

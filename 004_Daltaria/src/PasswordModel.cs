@@ -1,21 +1,10 @@
 using System.Security;
 using System.Security.Cryptography;
 using NortaRia;
-using Utilities.Wrappers;
-using Daltaria.UserInterface.Settings;
-using Daltaria.Security.Encryption.EncryptedFile;
 using Daltaria.Common;
 using System.Windows;
-using Daltaria.ConnectionMonitor;
-using Daltaria.CommonUserInterface.ProgressWindow.Runner;
 using System.Web;
-using Config;
-using ConnectionFactory.Client;
 using API;
-using Shared.Encryption;
-using Daltaria.Security;
-using Wpf.Controls.PasswordBox;
-using Services.Check;
 using Services.Password;
 
 namespace Daltaria

@@ -21,7 +21,6 @@ using System.Windows.Forms;
 using Services.Wallet;
 using Daltaria.UserInterface.EncryptWindow;
 using Daltaria.UserInterface;
-using Config;
 using API;
 
 namespace Daltaria

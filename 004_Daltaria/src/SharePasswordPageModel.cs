@@ -1,4 +1,3 @@
-using Config;
 using Newtonsoft.Json;
 using Services.Crypto;
 using Daltaria.User.Account;

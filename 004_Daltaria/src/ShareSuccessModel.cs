@@ -1,4 +1,3 @@
-using Config;
 using Daltaria.UserInterface.EncryptWindow;
 using Daltaria.UserInterface.EncryptWindow.Models;
 using System.Collections.Generic;

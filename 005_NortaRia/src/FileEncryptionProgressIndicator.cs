@@ -7,18 +7,18 @@ namespace NortaRia
     /// </summary>
     public static class EncryptionProgressStatus
     {
-        public static ulong StepsToComplete
+        public static long StepsToComplete
         {
             get
             {
-                return FileSecurityLibrary.FileEncryptor.EncryptionSteps();
+                return (long)FileSecurityLibrary.FileEncryptor.EncryptionSteps();
             }
         }
-        public static ulong StepsCompleted
+        public static long StepsCompleted
         {
             get
             {
-                return FileSecurityLibrary.FileEncryptor.EncryptionStepsDone();
+                return (long)FileSecurityLibrary.FileEncryptor.EncryptionStepsDone();
             }
         }
         /// <summary>
@@ -44,18 +44,18 @@ namespace NortaRia
     /// </summary>
     public static class DecryptionProgressStatus
     {
-        public static ulong StepsToComplete
+        public static long StepsToComplete
         {
             get
             {
-                return FileSecurityLibrary.FileDecryptor.DecryptionSteps();
+                return (long)FileSecurityLibrary.FileDecryptor.DecryptionSteps();
             }
         }
-        public static ulong StepsCompleted
+        public static long StepsCompleted
         {
             get
             {
-                return FileSecurityLibrary.FileDecryptor.DecryptionStepsDone();
+                return (long)FileSecurityLibrary.FileDecryptor.DecryptionStepsDone();
             }
         }
         public static bool CanUseFields

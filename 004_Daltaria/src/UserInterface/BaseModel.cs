@@ -288,7 +288,7 @@ namespace Daltaria.UserInterface
             try
             {
                 OfflineRefreshing = true;
-                await API.Endpoints.UpdateEndpoint.PostAsync(global::Application.Version);
+                await API.Endpoints.UpdateEndpoint.PostAsync(Daltaria.Application.Version);
             }
             finally
             {

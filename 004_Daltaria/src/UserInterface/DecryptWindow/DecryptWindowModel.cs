@@ -25,14 +25,11 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using NortaRia;
 using System.Windows.Forms;
-using Daltaria.Service.Software;
 using System.Security.Cryptography;
 using System.Reflection;
 using System.Windows.Threading;
 using Services;
 using Services.Synchronization;
-using Utilities;
-using Services.FoundedPublicKeys;
 
 namespace Daltaria.UserInterface.DecryptWindow
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 
 using Daltaria.Utilities;
-using Daltaria.Commands;
 
 namespace Daltaria.UserInterface.DialogWindows
 {

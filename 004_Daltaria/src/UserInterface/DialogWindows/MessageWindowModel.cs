@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Threading.Tasks;
 
-using Daltaria.Enums;
-using Daltaria.Annotations;
 
 namespace Daltaria.UserInterface.DialogWindows
 {

@@ -35,17 +35,17 @@ namespace Daltaria.UserInterface.EncryptWindow
 
 		public List<Tuple<string, Enums.ShareProblemEnum>> UpgradeProblems
 		{
-			get { return this.ProblemList.Where(problem => problem.Item2.Equals(Enums.ShareProblemEnum.UserShouldUpgradeAccount)).ToList(); }
+			get { return this.ProblemList.Where(problem => problem.Item2.Equals(Enums.ShareProblemEnum.NotUserOnHigherPlan)).ToList(); }
 		}
 
 		public List<Tuple<string, Enums.ShareProblemEnum>> EmailProblems
 		{
-			get { return this.ProblemList.Where(problem => problem.Item2.Equals(Enums.ShareProblemEnum.UserEmailDoesNotExist)).ToList(); }
+			get { return this.ProblemList.Where(problem => problem.Item2.Equals(Enums.ShareProblemEnum.InvalidEmail)).ToList(); }
 		}
 
 		public List<Tuple<string, Enums.ShareProblemEnum>> ShareProblems
 		{
-			get { return this.ProblemList.Where(problem => problem.Item2.Equals(Enums.ShareProblemEnum.OfflineDepartmentKeyNotInitialized) || problem.Item2.Equals(Enums.ShareProblemEnum.OfflineUserKeyNotInitialized)).ToList(); }
+			get { return this.ProblemList.Where(problem => problem.Item2.Equals(Enums.ShareProblemEnum.NotRegistered) || problem.Item2.Equals(Enums.ShareProblemEnum.NoKeys)).ToList(); }
 		}
 
 		public List<Tuple<string, string>> PublicKeys { get; set; } = new List<Tuple<string, string>>();
@@ -114,7 +114,7 @@ namespace Daltaria.UserInterface.EncryptWindow
 				{
 					foreach (KeyInstance key in response.Keys)
 					{
-						if (key.Action.Equals(Enums.ShareProblemEnum.None))
+						if (key.Action.Equals(Enums.ShareProblemEnum.NoProblem))
 						{
 							// A personal key is taken only for an email still unresolved and only
 							// if the same key text is not already listed.

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using static Utilities.EnumHelper;
 
 namespace Daltaria.UserInterface.FileDiaryWindow
 {
@@ -20,7 +19,7 @@ namespace Daltaria.UserInterface.FileDiaryWindow
 		public ObservableCollection<Receiver> Receivers { get; set; }
 		public int ReceiverCounter { get; set; }
 		public DispatchEnum DispatchType { get; set; }
-		public string DispatchTypeStr => Description(DispatchType);
+		public string DispatchTypeStr => DispatchType.Description();
 		public bool ShowRegisteredDispatchDetails => DispatchType == DispatchEnum.Paid;
 		public RegisteredDispatchExtension RegisteredDispatch { get; set; }
 		public bool IsValid { get; set; }

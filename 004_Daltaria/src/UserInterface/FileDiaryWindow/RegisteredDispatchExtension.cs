@@ -1,5 +1,4 @@
 using Enums;
-using static Utilities.EnumHelper;
 
 namespace Daltaria.UserInterface.FileDiaryWindow
 {

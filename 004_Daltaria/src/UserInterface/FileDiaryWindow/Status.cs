@@ -1,6 +1,5 @@
 using Enums;
 using System.ComponentModel;
-using static Utilities.EnumHelper;
 
 namespace Daltaria.UserInterface.FileDiaryWindow
 {
@@ -28,7 +27,7 @@ namespace Daltaria.UserInterface.FileDiaryWindow
 			}
 		}
 		//Zwraca nazwę kinda, a nie samo description
-		public string IconKind => Description(Icon);
+		public string IconKind => Icon.Description();
 		/// <summary>
 		/// Uses the same three-way split as Color, so the two stay in step.
 		/// </summary>

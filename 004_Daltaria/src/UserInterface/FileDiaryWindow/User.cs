@@ -1,6 +1,5 @@
 using Enums;
 using System.ComponentModel;
-using static Utilities.EnumHelper;
 
 namespace Daltaria.UserInterface.FileDiaryWindow
 {
@@ -8,7 +7,7 @@ namespace Daltaria.UserInterface.FileDiaryWindow
 	{
 		public string Email { get; set; }
 		public IconEnum Icon { get; set; }
-		public string IconKind => Description(Icon);
+		public string IconKind => Icon.Description();
 		/// <summary>
 		/// Any icon other than Account or NoAccount gets no tooltip.
 		/// </summary>

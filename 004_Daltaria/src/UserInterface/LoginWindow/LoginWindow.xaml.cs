@@ -4,8 +4,6 @@ using MaterialDesignThemes.Wpf;
 using Daltaria.User.Account;
 using Services.Password;
 using Services.Storage;
-using NortaRia.KeyGenerator;
-using Daltaria.Enums;
 using Daltaria.User;
 using System.Security;
 using System.Windows;

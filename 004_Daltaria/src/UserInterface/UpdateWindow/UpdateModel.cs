@@ -1,6 +1,5 @@
 using API.Endpoints;
 using Microsoft.VisualBasic;
-using SharedInterface;
 using Daltaria.User;
 using System;
 using System.Diagnostics;
@@ -62,7 +61,7 @@ namespace Daltaria.UserInterface.UpdateWindow
         {
             Log.File("UpdateModel.Download() {0}, {1}", url, fileName);
 
-            await TaskEx.Run(delegate
+            await Task.Run(delegate
             {
                 webClient.DownloadFileAsync(new Uri(url), fileName);
 
@@ -188,11 +187,11 @@ namespace Daltaria.UserInterface.UpdateWindow
             {
                 Config.Property.NeedUpdate = response.NeedUpdate;
 
-                Account.CurrentUser.Assign(response.User, response.Company);
+                User.Account.CurrentUser.Assign(response.User, response.Company);
 
                 try
                 {
-                    Account.CurrentUser.Save();
+                    User.Account.CurrentUser.Save();
                 }
                 catch { }
             }

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Services.Crypto;
-using Daltaria.Entities;
 using Daltaria.Service.Tracking;
 using System;
 using System.Collections.Generic;

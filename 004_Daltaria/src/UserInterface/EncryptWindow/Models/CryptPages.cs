@@ -1,4 +1,3 @@
-using Entities.Entities;
 
 namespace Daltaria.UserInterface.EncryptWindow.Models
 {

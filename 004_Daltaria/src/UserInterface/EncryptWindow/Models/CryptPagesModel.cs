@@ -2,7 +2,6 @@ using Daltaria.Common;
 using System.IO;
 using System.Windows.Input;
 using Daltaria.UserInterface.EncryptWindow.DataTypes;
-using BaseModel = Daltaria.UserInterface.DataTypes.BaseModel;
 
 namespace Daltaria.UserInterface.EncryptWindow.Models
 {

@@ -372,7 +372,7 @@ namespace Daltaria.UserInterface.EncryptWindow.Models
 
                 // With CreateSharedDocument off the list is empty, so only the current user's key
                 // is used. Paid dispatch is requested only in send mode.
-                ShareHelper = ShareHelper.Initialize(CreateSharedDocument ? SharedItemsList.Select(item => item.Email).ToList() : new List<string>(), Parent.Sender.PaidDispatchChecked && sendMode ? Shared.Enums.DownloadKeysMode.WithPaidDispatch : Shared.Enums.DownloadKeysMode.WithoutPaidDispatch);
+                ShareHelper = ShareHelper.Initialize(CreateSharedDocument ? SharedItemsList.Select(item => item.Email).ToList() : new List<string>(), Parent.Sender.PaidDispatchChecked && sendMode ? Shared.Enums.DownloadKeysMode.NO_RESTRICT : Shared.Enums.DownloadKeysMode.RESTRICT);
                 if (ShareHelper.UpgradeProblems.Any())
                 {
                     ErrorMessage = @"Posiadasz konto START, z którego nie można nadać wysyłki zwykłej do drugiej osoby z kontem START";
@@ -395,7 +395,7 @@ namespace Daltaria.UserInterface.EncryptWindow.Models
                     // Recipients without an account or keys are allowed only for these
                     // subscription types or a paid dispatch, and only in send mode. Outside send
                     // mode the problems are shown instead.
-                    if (CurrentUser.CompanySubscriptionType == Shared.Enums.Subscription.PayAsYouGo || CurrentUser.CompanySubscriptionType == Shared.Enums.Subscription.Extended || Parent.Sender.PaidDispatchChecked)
+                    if (CurrentUser.CompanySubscriptionType == Shared.Enums.Subscription.Pro || CurrentUser.CompanySubscriptionType == Shared.Enums.Subscription.Trial || Parent.Sender.PaidDispatchChecked)
                     {
                         if (sendMode)
                         {

@@ -7,12 +7,9 @@ using System.Windows.Threading;
 using NortaRia;
 using NortaRia.Exceptions;
 using NortaRia.FileMetadata;
-using NortaRia.Files;
-using Daltaria.Service.DateTime;
 using Daltaria.Service.FileHeaderChecker;
 using Services.Password;
 using Daltaria.User.Account;
-using Configuration;
 using Services.Storage;
 
 namespace Daltaria.UserInterface.IntegrityWindow.Models

@@ -8,19 +8,14 @@ using System.Windows.Threading;
 using NortaRia;
 using NortaRia.Exceptions;
 using NortaRia.FileMetadata;
-using Daltaria.Service.DateTime;
 using Daltaria.Service.FileHeaderChecker;
 using Daltaria.UserInterface.IntegrityWindow.Models;
 using Daltaria.User.Account;
 using Services.Password;
 using Daltaria.Common;
-using MaterialDesignThemes.Wpf.Transitions;
 using Daltaria.Utilities;
-using Daltaria.SwissFileKnife;
 using System.Windows.Controls;
 using System.IO.Compression;
-using static API.Requests.AdministratorRequest;
-using NortaRia.Files;
 using Services.Storage;
 
 namespace Daltaria.UserInterface.IntegrityWindow.Windows
