@@ -63,7 +63,8 @@ namespace FileSecurityLibrary
                 var metadataBytes = BlockCipher.Seal(false, fileKey, fileNonce, 0, head, BlockCipher.ReadExactly(reader, sealedLength), sealedLength);
 
                 ulong fullBlocks = blocksInfo >> 1;
-                steps = fullBlocks + (blocksInfo & 1);
+                ulong blocks = fullBlocks + (blocksInfo & 1);
+                steps = blocks;
                 stepsDone = 0;
                 canUseFields = true;
 
@@ -74,7 +75,7 @@ namespace FileSecurityLibrary
                     statusCode = (int)STATUS_CODES.OPERATION_TERMINATED_DUE_TO_INVALID_TAG;
                 }
 
-                for (ulong block = 1; block <= steps; block++)
+                for (ulong block = 1; block <= blocks; block++)
                 {
                     // The last partial block is all that is left of the file.
                     int length = block <= fullBlocks ? (int)blockSize + BlockCipher.TAG_SIZE : (int)(reader.BaseStream.Length - reader.BaseStream.Position);

@@ -37,7 +37,8 @@ namespace FileSecurityLibrary
                 using var reader = new BinaryReader(File.Open(inputFilePath, FileMode.Open, FileAccess.Read, FileShare.Read));
                 using var writer = new BinaryWriter(File.Create(outputFilePath));
 
-                steps = fullBlocks + (lastBlock > 0 ? 1UL : 0UL);
+                ulong blocks = fullBlocks + (lastBlock > 0 ? 1UL : 0UL);
+                steps = blocks;
                 stepsDone = 0;
                 canUseFields = true;
 
@@ -46,7 +47,7 @@ namespace FileSecurityLibrary
                 writer.Write(sealedMetadata.Length);
                 writer.Write(sealedMetadata);
 
-                for (ulong block = 1; block <= steps; block++)
+                for (ulong block = 1; block <= blocks; block++)
                 {
                     int length = block <= fullBlocks ? (int)blockSize : (int)lastBlock;
                     writer.Write(BlockCipher.Seal(true, fileKey, fileNonce, block, head, BlockCipher.ReadExactly(reader, length), length));

@@ -85,8 +85,8 @@ Route("/api/download-keys", (form, account) =>
             var owner = ByEmail(email);
             var problem = !Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$") ? 1
                 : owner == null ? 2
-                : owner.Keys == null ? 3
-                : mode == 0 && owner.Plan == 0 && account.Plan == 0 ? 4 : 0;
+                : mode == 0 && owner.Plan == 0 && account.Plan == 0 ? 4
+                : owner.Keys == null ? 3 : 0;
             return problem != 0 ? new KeyInstance(email, owner?.Id, null, null, problem)
                 : new KeyInstance(email, owner!.Id, owner.Keys!.Public, owner.Company == null ? null : companyKeys.GetValueOrDefault(owner.Company)?.Public, 0);
         }).ToList();

@@ -37,17 +37,17 @@ namespace Security.Tests
         [Fact]
         public void UploadedKeysComeBackAndSharingContextSortsRecipients()
         {
-            var anna = server.SignIn("anna@firma.pl", "Anna-haslo-1");
-            var upload = UploadEndpoint.PostAsync(anna.InstallAuthToken, "anna-public", "anna-private", "firma-public", "firma-private").Result;
-            Assert.Equal(("anna-public", "firma-private"), (upload.Keys.Personal.Public, upload.Keys.Company.Private));
-            Assert.Equal("firma-public", server.SignIn("anna@firma.pl", "Anna-haslo-1").Keys.Company.Public);
+            var marek = server.SignIn("marek@biuro.pl", "Marek-haslo-1");
+            var upload = UploadEndpoint.PostAsync(marek.InstallAuthToken, "marek-public", "marek-private", "biuro-public", "biuro-private").Result;
+            Assert.Equal(("marek-public", "biuro-private"), (upload.Keys.Personal.Public, upload.Keys.Company.Private));
+            Assert.Equal("biuro-public", server.SignIn("marek@biuro.pl", "Marek-haslo-1").Keys.Company.Public);
 
             server.SignIn("jan@poczta.pl", "Jan-haslo-1");
-            var sharing = new SharingContext(DownloadKeysMode.NO_RESTRICT, new List<string> { "anna@firma.pl", "ewa@poczta.pl", "nikt@poczta.pl", "zly-adres" });
+            var sharing = new SharingContext(DownloadKeysMode.NO_RESTRICT, new List<string> { "marek@biuro.pl", "kasia@biuro.pl", "nikt@poczta.pl", "zly-adres" });
             sharing.Process().Wait();
-            Assert.Equal(new[] { "anna@firma.pl" }, sharing.CanEncryptFor);
-            Assert.Equal(new[] { "anna-public", "firma-public" }, sharing.PublicRSAKeys.Select(key => key.Item2));
-            Assert.Equal(new[] { "ewa@poczta.pl", "nikt@poczta.pl" }, sharing.SharingProblems.Select(problem => problem.Item1));
+            Assert.Equal(new[] { "marek@biuro.pl" }, sharing.CanEncryptFor);
+            Assert.Equal(new[] { "marek-public", "biuro-public" }, sharing.PublicRSAKeys.Select(key => key.Item2));
+            Assert.Equal(new[] { "kasia@biuro.pl", "nikt@poczta.pl" }, sharing.SharingProblems.Select(problem => problem.Item1));
             Assert.Equal("zly-adres", sharing.InvalidEmailProblems.Single().Item1);
         }
 
