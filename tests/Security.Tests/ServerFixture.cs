@@ -11,6 +11,9 @@ using API.Endpoints;
 using Services.Password;
 using Xunit;
 
+// The app's settings and the API client are process-wide, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Security.Tests
 {
     /// <summary>
