@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using API.Connection;
 using API.Endpoints;
-using Enums;
 using Services.Sharing;
 using Services.Storage;
 using Services.Wallet;
