@@ -1,6 +1,7 @@
 // Stand-in for the app's server, which cannot be had here: every route the API client (003_API)
 // calls, with the form fields and headers it sends and answers in the shape of API.Responses.
-// State lives in memory, seeded from accounts.json; one line per request goes to stdout.
+// State lives in memory, seeded from the file given as --accounts, else from accounts.json beside
+// it (every account on the Free plan with empty wallets); one line per request goes to stdout.
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Text;
@@ -10,7 +11,7 @@ using System.Text.RegularExpressions;
 var builder = WebApplication.CreateBuilder(args);
 builder.Logging.ClearProviders();
 var app = builder.Build();
-var seed = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "accounts.json"))).RootElement;
+var seed = JsonDocument.Parse(File.ReadAllText(builder.Configuration["accounts"] ?? Path.Combine(AppContext.BaseDirectory, "accounts.json"))).RootElement;
 var currentVersion = Version.Parse(seed.GetProperty("CurrentVersion").GetString()!);
 var accounts = seed.GetProperty("Accounts").Deserialize<List<Account>>()!;
 var companies = accounts.Where(a => a.Company != null).GroupBy(a => a.Company!)
@@ -78,7 +79,8 @@ Route("/api/download-keys", (form, account) =>
 {
     var mode = int.Parse(form["downloadMode"]!); // 0 RESTRICT, 1 NO_RESTRICT, 2 CompanyKeys
     var keys = mode == 2
-        ? accounts.Where(a => a.Company != null && a.Company == account.Company && companyKeys.ContainsKey(a.Company))
+        // The company key is listed under its holders, the company's admins, each with their own id.
+        ? accounts.Where(a => a.IsAdmin && a.Company != null && a.Company == account.Company && companyKeys.ContainsKey(a.Company))
             .Select(a => new KeyInstance(a.Email, a.Id, null, companyKeys[a.Company!].Public, 0)).ToList()
         : Split(form["emails"]).Select(email =>
         {

@@ -21,9 +21,9 @@ namespace Security.Tests
         private static bool installed;
 
         /// <summary>
-        /// Private keys of people whose public keys the tests upload directly, by email.
+        /// User ids and private keys of people whose public keys the tests upload directly, by email.
         /// </summary>
-        public static Dictionary<string, string> OthersPrivateKeys { get; } = new Dictionary<string, string>();
+        public static Dictionary<string, Tuple<string, string>> OthersPrivateKeys { get; } = new Dictionary<string, Tuple<string, string>>();
 
         public static API.Responses.APIAuthResponse SignIn(string email, string password)
         {
@@ -63,13 +63,14 @@ namespace Security.Tests
         {
             var response = AuthenticationEndpoint.PostAsync(email, PasswordService.HashForLogin(email, password), Environment.MachineName).Result;
             using var rsa = new RSACryptoServiceProvider(2048);
-            OthersPrivateKeys[email] = rsa.ToXmlString(true);
+            OthersPrivateKeys[email] = Tuple.Create(response.User.Id, rsa.ToXmlString(true));
             UploadEndpoint.PostAsync(response.InstallAuthToken, rsa.ToXmlString(false), "encrypted", null, null).Wait();
         }
 
         /// <summary>
         /// Anna, admin of a recording company on the Pro plan, installed once; Piotr of her
-        /// company is covered by the company keys, Jan has keys. Leaves Anna signed in.
+        /// company (not an admin, so he does not hold the company key) and Jan have keys of their
+        /// own. Leaves Anna signed in.
         /// </summary>
         public static void AsAnna()
         {
@@ -81,6 +82,7 @@ namespace Security.Tests
                     // provider keeps the values through Config.Reset).
                     Config.Property.UserPublicKey = Config.Property.UserPrivateKey = Config.Property.CompanyPublicKey = Config.Property.CompanyPrivateKey = Config.Property.LocalKey = "";
                     UploadKeys("jan@poczta.pl", "Jan-haslo-1");
+                    UploadKeys("piotr@firma.pl", "Piotr-haslo-1");
                     Install(SignIn("anna@firma.pl", AnnaPassword).InstallAuthToken, AnnaPassword);
                     LocalStorage.Load();
                     StartupModel.RegisterStorages();

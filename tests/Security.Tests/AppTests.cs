@@ -104,9 +104,9 @@ namespace Security.Tests
             Assert.Empty(helper.CanNotEncryptFor);
             var metadata = Encrypt(input, helper);
 
-            var janId = helper.PublicKeys.Single(key => key.Item1 != CurrentUser.Id && !LocalStorage.CompanyKeys.Any(company => company.Key == key.Item2)).Item1;
-            var janKeys = CryptoUtilities.TransformUserIDToHashInKeysList(new List<Tuple<string, string>> { Tuple.Create(janId, AppSession.OthersPrivateKeys["jan@poczta.pl"]) });
-            Assert.Equal(metadata.FileGUID, FileDecryptor.DecryptFile(input + Constants.FileExtension, Path.Combine(dir, "jan.txt"), janKeys).FileGUID);
+            // Piotr, Anna's colleague but not an admin, opens it with his own key.
+            var piotrKeys = CryptoUtilities.TransformUserIDToHashInKeysList(new List<Tuple<string, string>> { AppSession.OthersPrivateKeys["piotr@firma.pl"] });
+            Assert.Equal(metadata.FileGUID, FileDecryptor.DecryptFile(input + Constants.FileExtension, Path.Combine(dir, "piotr.txt"), piotrKeys).FileGUID);
             FileDecryptor.DecryptFile(input + Constants.FileExtension, Path.Combine(dir, "anna.txt"), AnnasPrivateKeys());
             Assert.Equal("Raport kwartalny", File.ReadAllText(Path.Combine(dir, "anna.txt")));
 
@@ -246,7 +246,7 @@ namespace Security.Tests
             Assert.Equal(".txt", OldFileDecryptor.DecryptFile(path, output, UserKeys.PrivateKeys(Secure(AppSession.AnnaPassword)).Select(key => key.Item2).ToList()));
             Assert.Equal(plain, File.ReadAllBytes(output));
 
-            Assert.Throws<OldFileDecryptException>(() => OldFileDecryptor.DecryptFile(path, output + "2", new List<string> { AppSession.OthersPrivateKeys["jan@poczta.pl"] }));
+            Assert.Throws<OldFileDecryptException>(() => OldFileDecryptor.DecryptFile(path, output + "2", new List<string> { AppSession.OthersPrivateKeys["jan@poczta.pl"].Item2 }));
         }
 
         [Fact]

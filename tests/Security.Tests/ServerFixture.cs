@@ -17,7 +17,8 @@ using Xunit;
 namespace Security.Tests
 {
     /// <summary>
-    /// Starts the built server stand-in (stubs/ApiServer) on a free loopback port, points the API
+    /// Starts the built server stand-in (stubs/ApiServer) on a free loopback port with the tests'
+    /// own accounts (accounts.json here: the plans and balances the tests need), points the API
     /// client at it and keeps the lines it prints, one per request.
     /// </summary>
     public sealed class ServerFixture : IDisposable
@@ -35,7 +36,8 @@ namespace Security.Tests
 
             var bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'));
             var dll = Path.Combine(bin.FullName, "../../../../../stubs/ApiServer/bin", bin.Parent.Name, "net10.0/ApiServer.dll");
-            server = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.GetFullPath(dll)}\" --urls {Host}") { UseShellExecute = false, RedirectStandardOutput = true });
+            var accounts = Path.GetFullPath(Path.Combine(bin.FullName, "../../../accounts.json"));
+            server = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.GetFullPath(dll)}\" --urls {Host} --accounts \"{accounts}\"") { UseShellExecute = false, RedirectStandardOutput = true });
             server.OutputDataReceived += (sender, e) => { if (e.Data != null) Lines.Enqueue(e.Data); };
             server.BeginOutputReadLine();
             for (int i = 0; ; i++)
