@@ -1,7 +1,9 @@
 // Stand-in for MaterialDesignThemes (not served by the package registries here): the icon and
-// snackbar that FileDiaryWindow uses, written from that window. PackIcon is a blank placeholder
-// for the icon art; Snackbar shows each queued message for a few seconds.
+// snackbar that FileDiaryWindow and MessageWindow use, written from those windows. PackIcon is a
+// blank placeholder of a fixed icon size for the icon art; Snackbar shows each queued message
+// for a few seconds.
 using System;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Threading;
@@ -12,7 +14,19 @@ namespace MaterialDesignThemes.Wpf
 {
     public class PackIcon : Control
     {
-        public string Kind { get; set; }
+        public static readonly DependencyProperty KindProperty = DependencyProperty.Register(nameof(Kind), typeof(string), typeof(PackIcon));
+
+        static PackIcon()
+        {
+            WidthProperty.OverrideMetadata(typeof(PackIcon), new FrameworkPropertyMetadata(16.0));
+            HeightProperty.OverrideMetadata(typeof(PackIcon), new FrameworkPropertyMetadata(16.0));
+        }
+
+        public string Kind
+        {
+            get => (string)GetValue(KindProperty);
+            set => SetValue(KindProperty, value);
+        }
     }
 
     public class SnackbarMessageQueue
