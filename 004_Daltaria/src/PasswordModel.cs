@@ -35,6 +35,7 @@ namespace Daltaria
 
             Password = new PasswordBase();
             PasswordRemember = LocalPassword.LoadPasswordRememberOption();
+            IsPasswordLoaded = LocalPassword.Has();
         }
 
         protected bool IsPasswordValid()
