@@ -47,16 +47,16 @@ namespace Daltaria.Utilities
             if (!File.Exists(input)) { return input; }
             // A name already ending in " (n).ext" is split before the counter, so "a (2).txt" is
             // renumbered from "a" rather than becoming "a (2) (1).txt".
-            if (Regex.IsMatch(input, @"(.+ )(\(\d+\))(\.\w+)"))
+            if (Regex.IsMatch(input, @"(.+ )(\(\d+\))(\.\w+)$"))
             {
-                MatchCollection matches = Regex.Matches(input, @"(.+ )(\(\d+\))(\.\w+)");
+                MatchCollection matches = Regex.Matches(input, @"(.+ )(\(\d+\))(\.\w+)$");
                 return PrepareUniqueFilename(matches[0].Groups[1].Value, matches[0].Groups[3].Value);
             }
             // The greedy first group makes only the final ".ext" the extension, e.g. "a.b.txt"
             // splits into "a.b" and ".txt".
-            if (Regex.IsMatch(input, @"(.+)(\.\w+)"))
+            if (Regex.IsMatch(input, @"(.+)(\.\w+)$"))
             {
-                MatchCollection matches = Regex.Matches(input, @"(.+)(\.\w+)");
+                MatchCollection matches = Regex.Matches(input, @"(.+)(\.\w+)$");
                 return PrepareUniqueFilename(matches[0].Groups[1].Value, matches[0].Groups[2].Value);
             }
             // Reached only for names with no word-character extension after a dot.
@@ -67,14 +67,14 @@ namespace Daltaria.Utilities
             if (!File.Exists(input)) { return input; }
             // Same as the single-extension form but keeps two trailing extensions together, e.g.
             // "a (1).tar.gz" restarts from "a" with ".tar.gz".
-            if (Regex.IsMatch(input, @"(.+ )(\(\d+\))(\.\w+\.\w+)"))
+            if (Regex.IsMatch(input, @"(.+ )(\(\d+\))(\.\w+\.\w+)$"))
             {
-                MatchCollection matches = Regex.Matches(input, @"(.+ )(\(\d+\))(\.\w+\.\w+)");
+                MatchCollection matches = Regex.Matches(input, @"(.+ )(\(\d+\))(\.\w+\.\w+)$");
                 return PrepareUniqueFilename(matches[0].Groups[1].Value, matches[0].Groups[3].Value);
             }
-            if (Regex.IsMatch(input, @"(.+)(\.\w+\.\w+)"))
+            if (Regex.IsMatch(input, @"(.+)(\.\w+\.\w+)$"))
             {
-                MatchCollection matches = Regex.Matches(input, @"(.+)(\.\w+\.\w+)");
+                MatchCollection matches = Regex.Matches(input, @"(.+)(\.\w+\.\w+)$");
                 return PrepareUniqueFilename(matches[0].Groups[1].Value, matches[0].Groups[2].Value);
             }
             return PrepareUniqueFilename(Path.ChangeExtension(input, null), Path.GetExtension(input));

@@ -26,6 +26,12 @@ namespace Security.Tests
             Assert.Equal(Path.Combine(dir, "a.b (2).txt"), FilesystemUtilities.PrepareUniqueFilenameRegex(Path.Combine(dir, "a.b (1).txt")));
             Assert.Equal(Path.Combine(dir, "a.b (2).txt"), FilesystemUtilities.PrepareUniqueFilenameRegex(file));
             Assert.Equal(Path.Combine(dir, "d (1)"), FilesystemUtilities.PrepareUniqueDirectoryNameRegex(Directory.CreateDirectory(Path.Combine(dir, "d")).FullName));
+
+            // A name with no extension keeps its folder's dots out of the split.
+            var noExtension = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "jan.z.kowalski")).FullName, "NOTATKI");
+            File.WriteAllText(noExtension, "");
+            Assert.Equal(noExtension + " (1)", FilesystemUtilities.PrepareUniqueFilenameRegex(noExtension));
+            Assert.Equal(noExtension + " (1)", FilesystemUtilities.PrepareUniqueFilenameDoubleExtensionRegex(noExtension));
             Directory.Delete(dir, true);
         }
     }
