@@ -8,7 +8,7 @@ namespace Services
         public const int PBKDF2_LOGIN_ITERATIONS = 10;
 
         public const int PBKDF2_LOCAL_KEY_LENGTH = 32;
-        public const int PBKDF2_LOCAL_ITERATIONS = 1000;
+        public const int PBKDF2_LOCAL_ITERATIONS = 210000;
 
         /// <summary>
         /// Both paths are rebuilt on every read from the current user's local application data

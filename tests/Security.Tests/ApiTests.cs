@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using API.Connection;
 using API.Endpoints;
+using Newtonsoft.Json;
 using Services.Sharing;
 using Services.Storage;
 using Services.Wallet;
@@ -57,6 +59,7 @@ namespace Security.Tests
             var wallet = WalletService.CreateNewWalletContext().Result;
             Assert.True(wallet.Item1);
             var context = wallet.Item2;
+            Assert.Equal(0.5, context.ReceiverReward);
             context.ReceiverRewardInput = "1,5";
             context.ReceiverCounter = 2;
             Assert.Equal((5.0, 2.0, 7.0), (context.TotalBalance, context.OperatorTax, context.TotalDispatchCost));
@@ -116,23 +119,25 @@ namespace Security.Tests
             var user = server.SignIn("jan@poczta.pl", "Jan-haslo-1").User.Id;
             UnitStorageService.RegisterUnitStorage("decrypt_confirm_test", user, UnitStorageService.DecryptConfirmServiceFunctionAsync);
             var fileId = Guid.NewGuid().ToString();
+            var sameMillisecond = Enumerable.Range(0, 4).Select(_ => Guid.NewGuid().ToString()).ToList();
             try
             {
                 ServerFixture.Connect("http://127.0.0.1:9");
                 UnitStorageService.DecryptConfirmServiceAddRecordAsync("decrypt_confirm_test", user, fileId).Wait();
+                Parallel.ForEach(sameMillisecond, id => UnitStorageService.StoreUnitData("decrypt_confirm_test", user, JsonConvert.SerializeObject(new UnitStorageService.DecryptConfirmDataUnit { FileGUID = id })));
             }
             finally
             {
                 ServerFixture.Connect(server.Host);
             }
             var stored = Directory.GetFiles(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "daltaria/services/unit_st/decrypt_confirm_test", user));
-            Assert.Single(stored);
+            Assert.Equal(5, stored.Length);
             Assert.False(server.Printed(fileId));
 
             WalletStatusEndpoint.PostAsync().Wait();
             UnitStorageService.Process();
-            Assert.True(server.Printed("confirmed " + fileId));
-            Assert.False(File.Exists(stored[0]));
+            Assert.All(sameMillisecond.Append(fileId), id => Assert.True(server.Printed("confirmed " + id)));
+            Assert.DoesNotContain(stored, File.Exists);
         }
 
         [Fact]

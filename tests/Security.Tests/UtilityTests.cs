@@ -1,4 +1,8 @@
+using System;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using CryptSharp.Utility;
 using Daltaria.Utilities;
 using Services.Password;
 using Xunit;
@@ -13,6 +17,15 @@ namespace Security.Tests
             PasswordService.SetHashForLocalPassword("Tajne hasło 1");
             Assert.True(PasswordService.ValidateLocalPassword("Tajne hasło 1"));
             Assert.False(PasswordService.ValidateLocalPassword("Tajne hasło 2"));
+
+            // Stretched with the local count; a hash saved with the login count is still read, then
+            // saved stretched.
+            var settings = PasswordServiceSettings.Default;
+            byte[] Derive(int iterations, int length) => Pbkdf2.ComputeDerivedKey(new HMACSHA512(Encoding.UTF8.GetBytes("Tajne hasło 1")), Convert.FromBase64String(settings.LocalPasswordSalt), iterations, length);
+            Assert.Equal(Derive(210000, 32), Convert.FromBase64String(settings.LocalPasswordHash));
+            settings.LocalPasswordHash = Convert.ToBase64String(Derive(10, 64));
+            Assert.True(PasswordService.ValidateLocalPassword("Tajne hasło 1"));
+            Assert.Equal(32, Convert.FromBase64String(settings.LocalPasswordHash).Length);
         }
 
         [Fact]

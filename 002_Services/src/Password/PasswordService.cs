@@ -20,7 +20,7 @@ namespace Services.Password
 		public static void SetHashForLocalPassword(string password)
 		{
 			byte[] salt = CryptoUtilities.GenerateCryptoSecureRandomBytes(32 /*bytes*/);
-			byte[] key = Pbkdf2.ComputeDerivedKey(new HMACSHA512(Encoding.UTF8.GetBytes(password)), salt, 10, 64);
+			byte[] key = Pbkdf2.ComputeDerivedKey(new HMACSHA512(Encoding.UTF8.GetBytes(password)), salt, Constants.PBKDF2_LOCAL_ITERATIONS, Constants.PBKDF2_LOCAL_KEY_LENGTH);
 			
 			PasswordServiceSettings.Default.LocalPasswordSalt = Convert.ToBase64String(salt);
 			PasswordServiceSettings.Default.LocalPasswordHash = Convert.ToBase64String(key);
@@ -32,9 +32,16 @@ namespace Services.Password
 			if (PasswordServiceSettings.Default.LocalPasswordSalt == null || PasswordServiceSettings.Default.LocalPasswordHash == null)
 				return false;
 
-			byte[] key_to_match = Pbkdf2.ComputeDerivedKey(new HMACSHA512(Encoding.UTF8.GetBytes(password)), Convert.FromBase64String(PasswordServiceSettings.Default.LocalPasswordSalt), 10, 64);
+			byte[] hash = Convert.FromBase64String(PasswordServiceSettings.Default.LocalPasswordHash);
+			// A hash saved before the local iteration count has the login hash's length and count;
+			// it is saved again in the local form once the password matches it.
+			bool login_form = hash.Length == Constants.PBKDF2_LOGIN_KEY_LENGTH;
+			byte[] key_to_match = Pbkdf2.ComputeDerivedKey(new HMACSHA512(Encoding.UTF8.GetBytes(password)), Convert.FromBase64String(PasswordServiceSettings.Default.LocalPasswordSalt), login_form ? Constants.PBKDF2_LOGIN_ITERATIONS : Constants.PBKDF2_LOCAL_ITERATIONS, login_form ? Constants.PBKDF2_LOGIN_KEY_LENGTH : Constants.PBKDF2_LOCAL_KEY_LENGTH);
 
-			return  key_to_match.SequenceEqual(Convert.FromBase64String(PasswordServiceSettings.Default.LocalPasswordHash));
+			if (login_form && key_to_match.SequenceEqual(hash))
+				SetHashForLocalPassword(password);
+
+			return  key_to_match.SequenceEqual(hash);
 		}
 
 	}

@@ -51,9 +51,9 @@ namespace Services.Storage
 
             if (RegisteredUnitStorages.Exists(x => x.Item1 == unit_storage_path))
             {
-                // The file name is the local time to the millisecond, so units written in the same
-                // millisecond overwrite each other.
-                try { File.WriteAllText(unit_storage_path + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss-fff"), data); }
+                // The file name is the local time to the millisecond and a new GUID, so units written
+                // in the same millisecond are kept apart.
+                try { File.WriteAllText(unit_storage_path + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss-fff") + "_" + Guid.NewGuid().ToString("N"), data); }
                 catch (Exception) { }
             }
         }

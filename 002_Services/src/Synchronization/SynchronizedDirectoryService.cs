@@ -58,8 +58,8 @@ namespace Services.Synchronization
         public static void SynchronizeFile(string file_path, bool account_type_permitted)
         {
             // Files already inside the target folder are skipped so that copies are not copied
-            // again; the match is a plain substring test.
-            if (SynchronizedDirectory != null && SynchronizedDirectoryServiceSettings.Default.SynchronizationEnabled && account_type_permitted && !file_path.Contains(SynchronizedDirectory.TargetDirectoryPath) && System.IO.Directory.Exists(SynchronizedDirectory.TargetDirectoryPath))
+            // again; the path must start with the folder and a separator.
+            if (SynchronizedDirectory != null && SynchronizedDirectoryServiceSettings.Default.SynchronizationEnabled && account_type_permitted && !IsInTargetDirectory(file_path) && System.IO.Directory.Exists(SynchronizedDirectory.TargetDirectoryPath))
             {
                 // The copy runs on a thread pool thread, so SynchronizeFile returns before the
                 // file has been copied.
@@ -69,7 +69,12 @@ namespace Services.Synchronization
 
         public static bool IsInSynchronizedDirectory(string file_path)
         {
-            return SynchronizedDirectory != null && SynchronizedDirectoryServiceSettings.Default.SynchronizationEnabled && file_path.Contains(SynchronizedDirectory.TargetDirectoryPath);
+            return SynchronizedDirectory != null && SynchronizedDirectoryServiceSettings.Default.SynchronizationEnabled && IsInTargetDirectory(file_path);
+        }
+
+        private static bool IsInTargetDirectory(string file_path)
+        {
+            return file_path.StartsWith(SynchronizedDirectory.TargetDirectoryPath.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Services.Wallet
     public class WalletContext : BaseNotifyClass, IDisposable
     {
         private Timer _walletUpdateTimer;
-        private bool _timerCallbackRunning;
+        private int _timerCallbackRunning;
         private TimeSpan _walletUpdateInterval;
 
         private APIWalletStatusResponse _walletStatusResponse;
@@ -229,7 +229,7 @@ namespace Services.Wallet
             _walletStatusResponse = await WalletStatusEndpoint.PostAsync();
             if (_walletStatusResponse.Success)
             {
-                UpdateChoosenWallet(true);
+                UpdateChoosenWallet(false);
             }
             return _walletStatusResponse.Success;
         }
@@ -238,7 +238,7 @@ namespace Services.Wallet
         {
             if (_walletUpdateTimer == null)
             {
-                _timerCallbackRunning = false;
+                _timerCallbackRunning = 0;
                 _walletUpdateInterval = walletUpdateInterval;
 
                 // A due time of zero runs the first refresh at once; later calls do nothing while
@@ -288,17 +288,15 @@ namespace Services.Wallet
         }
 
         /// <summary>
-        /// Runs on a thread pool thread, and the flag skips a tick while an earlier request is
-        /// still pending.
+        /// Runs on a thread pool thread, and the flag, checked and set in one step, skips a tick
+        /// while an earlier request is still pending.
         /// </summary>
         private async void UpdateWalletBackgroundJob(object state)
         {
-            if (_timerCallbackRunning)
+            if (Interlocked.Exchange(ref _timerCallbackRunning, 1) == 1)
             {
                 return;
             }
-
-            _timerCallbackRunning = true;
 
             try
             {
@@ -311,7 +309,7 @@ namespace Services.Wallet
             finally
             {
                 // The flag is cleared even if the request throws, so later ticks can run.
-                _timerCallbackRunning = false;
+                _timerCallbackRunning = 0;
             }
         }
 
