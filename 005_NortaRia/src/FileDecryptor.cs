@@ -27,7 +27,7 @@ namespace NortaRia
             ushort file_version;
             ulong blocks_info;
 
-            using (BinaryReader reader = new(File.Open(input_file_path, FileMode.Open)))
+            using (BinaryReader reader = new(File.OpenRead(input_file_path)))
             {
                 // The first four bytes must equal the UTF-8 bytes of Constants.FileHeader. Any
                 // other prefix is rejected before the version is read.
@@ -64,7 +64,7 @@ namespace NortaRia
         {
             ushort file_version;
             ulong blocks_info;
-            using (BinaryReader reader = new(File.Open(input_file_path, FileMode.Open)))
+            using (BinaryReader reader = new(File.OpenRead(input_file_path)))
             {
                 if (!reader.ReadBytes(4).SequenceEqual(Encoding.UTF8.GetBytes(Constants.FileHeader)))
                     throw new ViolatedFileHeaderException();

@@ -43,6 +43,8 @@ namespace Security.Tests
         public void EncryptedFileDecryptsWithEitherKeyAndChecksWithoutOutput(int size)
         {
             var (_, encrypted, data) = Encrypt(size);
+            // The encrypted file is only read: another reader may hold it open.
+            using var opened = new FileStream(encrypted, FileMode.Open, FileAccess.Read, FileShare.Read);
             foreach (var (id, key) in new[] { ("alice", Keys.Value[0].Item2), ("bob", Keys.Value[1].Item2) })
             {
                 var output = Path.Combine(dir, id);
