@@ -166,11 +166,10 @@ namespace API
         }
 
         /// <summary>
-        /// Adds the stored token as the "token" form part; with no token stored it may be null or
-        /// empty.
+        /// Adds the stored token as the "token" form part; with no token stored it is sent empty.
         /// </summary>
         public static void InjectAuthenticationToken(MultipartFormDataContent content) => content.Add(
-                new StringContent(ConnectionStatus.AuthenticationToken),
+                new StringContent(ConnectionStatus.AuthenticationToken ?? string.Empty),
                 "token"
             );
 
