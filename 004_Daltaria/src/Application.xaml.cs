@@ -76,7 +76,7 @@ namespace Daltaria
             string tempDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/daltaria/locker_dir";
             if (Directory.Exists(tempDirectory))
             {
-                Directory.Delete(tempDirectory);
+                Directory.Delete(tempDirectory, true);
             }
 
             StartupModel.Load();

@@ -30,6 +30,7 @@ namespace Daltaria
         {
             Key = key;
             UseStrongKey = useStrongKey;
+            Iterations = DEFAULT_ITERATIONS;
         }
 
         public CryptData(byte[] key, int interations = DEFAULT_ITERATIONS)

@@ -3,6 +3,7 @@ using Services.Crypto;
 using Daltaria.User.Account;
 using System;
 using System.Security;
+using System.Security.Cryptography;
 using System.Text;
 
 
@@ -51,15 +52,11 @@ namespace Daltaria
             }
         }
 
-        static private byte[] GetEncryptionKey()
-        {
-            return Encoding.UTF8.GetBytes(CurrentUser.Id);
-        }
-
+        // Protected for the Windows user, as the local key is, so the settings file alone does not
+        // give the password away.
         private string GetEncryptedPassword()
         {
-            byte[] key = GetEncryptionKey();
-            return AESEncryptionService.EncryptToJson(Password.PlainBytesUTF8, key);
+            return JsonConvert.SerializeObject(DataProtectionService.ProtectDataUser(Password.PlainBytesUTF8));
         }
 
         public void Save(PasswordRememberOptions time)
@@ -76,8 +73,8 @@ namespace Daltaria
                 };
 
                 Config.Property.Password = JsonConvert.SerializeObject(lps);
-                Config.Save();
             }
+            Config.Save();
         }
 
         static public void Save(SecureString password, PasswordRememberOptions time)
@@ -125,7 +122,17 @@ namespace Daltaria
                 return null;
 
             LocalPasswordStruct data = LoadLocalPasswordStruct();
-            byte[] decryptedData = AESEncryptionService.DecryptFromJson(data.Pwd, GetEncryptionKey());
+            byte[] decryptedData;
+            try
+            {
+                decryptedData = DataProtectionService.UnprotectDataUser(JsonConvert.DeserializeObject<ProtectedDataStruct>(data.Pwd));
+            }
+            catch (CryptographicException)
+            {
+                // Remembered before it was protected for the Windows user: it is forgotten.
+                Forget();
+                return null;
+            }
             return Encoding.UTF8.GetString(decryptedData);
         }
 

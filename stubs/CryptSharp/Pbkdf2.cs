@@ -12,6 +12,9 @@ namespace CryptSharp.Utility
         /// </summary>
         public static byte[] ComputeDerivedKey(KeyedHashAlgorithm hmac, byte[] salt, int iterations, int derivedKeyLength)
         {
+            // RFC 2898 takes a positive iteration count.
+            if (iterations < 1)
+                throw new ArgumentOutOfRangeException(nameof(iterations));
             var derivedKey = new byte[derivedKeyLength];
             int hashLength = hmac.HashSize / 8;
             for (int block = 1, offset = 0; offset < derivedKeyLength; block++, offset += hashLength)

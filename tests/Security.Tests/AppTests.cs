@@ -207,8 +207,16 @@ namespace Security.Tests
             LocalPassword.Save(Secure(AppSession.AnnaPassword), PasswordRememberOptions.Min15);
             Assert.Equal(AppSession.AnnaPassword, LocalPassword.Load());
             Assert.Equal(PasswordRememberOptions.Min15, LocalPassword.LoadPasswordRememberOption());
+            // The user id, which the settings file also holds, does not open it.
+            var pwd = JsonConvert.DeserializeObject<LocalPasswordStruct>(Config.Property.Password).Pwd;
+            string opened = null;
+            try { opened = Encoding.UTF8.GetString(AESEncryptionService.DecryptFromJson(pwd, Encoding.UTF8.GetBytes(CurrentUser.Id))); }
+            catch (Exception) { }
+            Assert.NotEqual(AppSession.AnnaPassword, opened);
             LocalPassword.Forget();
             Assert.Null(LocalPassword.Load());
+            Daltaria.Properties.Settings.Default.Reload();
+            Assert.False(LocalPassword.Has());
 
             LocalPassword.Save(Secure(AppSession.AnnaPassword), PasswordRememberOptions.Hour1);
             var stored = JsonConvert.DeserializeObject<LocalPasswordStruct>(Config.Property.Password);
@@ -235,14 +243,14 @@ namespace Security.Tests
                 writer.Write(1);
                 Bytes(rsa.Encrypt(fileKey, true));
                 writer.Write("{\"d\":false,\"e\":\".txt\",\"t\":true}");
-                writer.Write(new CryptData(fileKey).Encrypt(Encoding.UTF8.GetBytes("{\"DocumentID\":\"stary-1\"}")));
+                writer.Write(new CryptData(fileKey, true).Encrypt(Encoding.UTF8.GetBytes("{\"DocumentID\":\"stary-1\"}")));
                 Bytes(new HMACSHA256(fileKey).ComputeHash(plain));
                 Bytes(AESEncryptionService.Encrypt(plain, fileKey, iv));
                 Bytes(iv);
             }
 
             Assert.Equal(HeaderVersion.SPCF, HeaderChecker.CheckFileHeader(path));
-            var output = Path.Combine(dir, "stary");
+            var output = Write("stary", "Dłuższa treść, która była tu wcześniej");
             Assert.Equal(".txt", OldFileDecryptor.DecryptFile(path, output, UserKeys.PrivateKeys(Secure(AppSession.AnnaPassword)).Select(key => key.Item2).ToList()));
             Assert.Equal(plain, File.ReadAllBytes(output));
 
@@ -267,6 +275,21 @@ namespace Security.Tests
             diary = DispatchItemCollectionManager.Load();
             Assert.Equal(IconEnum.Check, diary[0].Receivers[0].DispatchStatus.Icon);
             Assert.Equal(IconEnum.Close, diary[1].Receivers[0].DispatchStatus.Icon);
+
+            // A diary that can't be parsed, say one read while it was being written, is not
+            // overwritten by the next send.
+            var diaryFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "daltaria/services/item_st/dispatch_diary_st", CurrentUser.Id, "item_data");
+            var stored = File.ReadAllText(diaryFile);
+            File.WriteAllText(diaryFile, stored.Substring(0, stored.Length / 2));
+            try
+            {
+                DispatchItemCollectionManager.AddDispatch(new DispatchItem("trzeci.txt", Guid.NewGuid().ToString(), DateTime.Now, DateTime.Now.AddDays(7), receivers, DispatchEnum.Free, DispatchPaymentEnum.Personal, 0, 0));
+                Assert.Equal(stored.Substring(0, stored.Length / 2), File.ReadAllText(diaryFile));
+            }
+            finally
+            {
+                File.WriteAllText(diaryFile, stored);
+            }
         }
 
         [Fact]

@@ -52,9 +52,10 @@ namespace Services.Storage
 
             if (RegisteredItemStorages.Exists(x => x == item_storage_path))
             {
-                // Returns null when the path is unregistered or the file cannot be read.
+                // Returns null when the path is unregistered or holds no file yet; a file that
+                // cannot be read throws.
                 try { return File.ReadAllText(item_storage_path + "item_data"); }
-                catch (Exception) { }
+                catch (FileNotFoundException) { }
             }
 
             return null;

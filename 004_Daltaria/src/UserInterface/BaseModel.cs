@@ -244,7 +244,7 @@ namespace Daltaria.UserInterface
         {
             get
             {
-                return false;
+                return debugElementsVisible;
             }
             set
             {

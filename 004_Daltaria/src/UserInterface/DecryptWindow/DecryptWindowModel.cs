@@ -260,8 +260,15 @@ namespace Daltaria.UserInterface.DecryptWindow
                 // run and restored right after decryption.
                 bool temp = DecryptWindowSettings.Default.LeaveEncryptedFile;
                 DecryptWindowSettings.Default.LeaveEncryptedFile = true;
-                bool success = await DecryptAsync();
-                DecryptWindowSettings.Default.LeaveEncryptedFile = temp;
+                bool success;
+                try
+                {
+                    success = await DecryptAsync();
+                }
+                finally
+                {
+                    DecryptWindowSettings.Default.LeaveEncryptedFile = temp;
+                }
                 if (!success)
                 {
                     return;
@@ -599,7 +606,8 @@ namespace Daltaria.UserInterface.DecryptWindow
                 // Only the stack trace is logged; the user sees the message.
                 Log.File(ex.StackTrace);
 
-                File.Delete(outputFilePath);
+                // DecryptPath is the output, or its new name once the rename is done.
+                File.Delete(DecryptPath);
                 return false;
             }
             finally
@@ -637,18 +645,17 @@ namespace Daltaria.UserInterface.DecryptWindow
                     )
                 );
 
-                var filename = FilesystemUtilities.PrepareUniqueFilenameRegex(
-                            FilesystemUtilities.GetOriginalFilename(
+                var filename = FilesystemUtilities.GetOriginalFilename(
                                 outputFilePath, 
                                 Path.GetFileNameWithoutExtension(inputFilePath)
-                            )
-                        );
+                            );
 
                 // The stored extension is appended unless it is empty or already present, ignoring
                 // case. For example, with ".pdf", "a" becomes "a.pdf" and "a.PDF" stays as it is.
-                DecryptPath = string.IsNullOrEmpty(originalExtension)
+                // The full name is then made unique.
+                DecryptPath = FilesystemUtilities.PrepareUniqueFilenameRegex(string.IsNullOrEmpty(originalExtension)
                     || Path.GetExtension(filename).Equals(originalExtension, StringComparison.OrdinalIgnoreCase)
-                    ? filename : filename + originalExtension;
+                    ? filename : filename + originalExtension);
 
                 File.Move(outputFilePath, DecryptPath);
                 FilesystemUtilities.ShowFile(DecryptPath);
@@ -743,6 +750,7 @@ namespace Daltaria.UserInterface.DecryptWindow
         void ResetProgressBar()
         {
             DecryptionBarVisible = false;
+            DecryptionBarStepsDone = 0;
             // Both status holders are reset, since either poller may have run.
             DecryptionProgressStatus.Reset();
             ProgressStatus.Reset();
@@ -760,7 +768,7 @@ namespace Daltaria.UserInterface.DecryptWindow
                 Thread.Sleep(100);
             }
 
-            Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
             {
                 DecryptionBarSteps = DecryptionProgressStatus.StepsToComplete;
                 DecryptionBarVisible = true;
@@ -772,7 +780,7 @@ namespace Daltaria.UserInterface.DecryptWindow
             {
                 if (decryptionBarStepsDone != DecryptionProgressStatus.StepsCompleted)
                 {
-                    Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
+                    System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
                     {
                         DecryptionBarStepsDone = DecryptionProgressStatus.StepsCompleted;
                     }));
@@ -791,7 +799,7 @@ namespace Daltaria.UserInterface.DecryptWindow
                 Thread.Sleep(100);
             }
 
-            Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
             {
                 DecryptionBarSteps = ProgressStatus.StepsToComplete;
                 DecryptionBarVisible = true;
@@ -801,7 +809,7 @@ namespace Daltaria.UserInterface.DecryptWindow
             {
                 if (decryptionBarStepsDone != ProgressStatus.StepsCompleted)
                 {
-                    Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
+                    System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
                     {
                         DecryptionBarStepsDone = ProgressStatus.StepsCompleted;
                     }));

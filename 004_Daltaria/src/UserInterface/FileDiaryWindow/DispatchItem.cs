@@ -117,8 +117,8 @@ namespace Daltaria.UserInterface.FileDiaryWindow
 					r.DispatchStatus.SentDate = DateTime.Now.ToString();
 				}
 			});
-			// The entry stays valid only while now is earlier than ExpirationDate.
-			IsValid = DateTime.Compare(DateTime.Now, ExpirationDate) < 0;
+			// Past ExpirationDate the entry expires, and its pending receivers are closed.
+			UpdateReceivers();
 		}
 		/// <summary>
 		/// Użycie w przypadku sprawdzenia, czy czas oczekiwania nie minął jeżeli WSZYSCY nie zostali jeszcze przypisani.

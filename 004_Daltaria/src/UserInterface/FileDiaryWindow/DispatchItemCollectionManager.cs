@@ -15,6 +15,9 @@ namespace Daltaria.UserInterface.FileDiaryWindow
 	/// </summary>
 	public static class DispatchItemCollectionManager
 	{
+		// Set when the stored diary could not be read or parsed, so Save does not overwrite it.
+		private static bool keepStoredDiary;
+
 		public static void AddDispatch(DispatchItem item)
 		{
 			// Each call reads storage again, so expiry is applied to existing entries before the
@@ -25,6 +28,7 @@ namespace Daltaria.UserInterface.FileDiaryWindow
 		}
 		public static ObservableCollection<DispatchItem> Load()
 		{
+			keepStoredDiary = false;
 			try
 			{
 				//Odczyt z pliku
@@ -35,14 +39,23 @@ namespace Daltaria.UserInterface.FileDiaryWindow
 				ExpireUpdate(dispatches);
 				return dispatches;
 			}
-			catch (Exception)
+			catch (ArgumentNullException)
 			{
 				//Nie istnieje dyspozycja lub jest pusta - jest ona tworzona przy wychodzeniu z programu.
+				return new ObservableCollection<DispatchItem>();
+			}
+			catch (Exception)
+			{
+				keepStoredDiary = true;
 				return new ObservableCollection<DispatchItem>();
 			}
 		}
 		public static void Save(ObservableCollection<DispatchItem> dispatches)
 		{
+			if (keepStoredDiary)
+			{
+				return;
+			}
 			//Tworzenie zserializowanego json
 			var serializedData = JsonConvert.SerializeObject(dispatches);
 			ItemStorageService.WriteItemData("dispatch_diary_st", CurrentUser.Id, serializedData);

@@ -61,15 +61,15 @@ namespace Daltaria.UserInterface.UpdateWindow
         {
             Log.File("UpdateModel.Download() {0}, {1}", url, fileName);
 
-            await Task.Run(delegate
+            try
             {
-                webClient.DownloadFileAsync(new Uri(url), fileName);
-
-                while (webClient.IsBusy)
-                {
-                    Thread.Sleep(100);
-                }
-            });
+                await webClient.DownloadFileTaskAsync(new Uri(url), fileName);
+            }
+            catch (Exception)
+            {
+                // A cancelled or failed download leaves no part of the installer to run.
+                File.Delete(fileName);
+            }
         }
 
 
@@ -88,7 +88,7 @@ namespace Daltaria.UserInterface.UpdateWindow
 
         private bool Execute(string fileName)
         {
-            Process process = new Process();
+            using Process process = new Process();
             process.StartInfo.Verb = "open";
             process.StartInfo.UseShellExecute = false;
             process.StartInfo.Arguments = string.Format("/execute=\"{0}\" /SP- /silent /noicons /NOCLOSEAPPLICATIONS", GetOriginalCmdLine());

@@ -58,7 +58,7 @@ namespace Daltaria.BackwardCompatibility.Decryption_1._10
                         DecryptNextChunk_AES_256_CBC();
                         VerfiyHMAC();
 
-                        using (var stream = new BinaryWriter(File.Open(outputPath, FileMode.OpenOrCreate)))
+                        using (var stream = new BinaryWriter(File.Open(outputPath, FileMode.Create)))
                         {
                             stream.Write(decryptedBuffer);
                             while (reader.BaseStream.Position != reader.BaseStream.Length)
@@ -288,7 +288,7 @@ namespace Daltaria.BackwardCompatibility.Decryption_1._10
                 {
                     return true;
                 }
-                return Regex.IsMatch(this.plain_metadata_1.Extension, @"^\.[\w]+");
+                return Regex.IsMatch(this.plain_metadata_1.Extension, @"^\.[\w]+$");
             }
         }
     }

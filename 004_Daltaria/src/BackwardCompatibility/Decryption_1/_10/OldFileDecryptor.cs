@@ -25,7 +25,8 @@ namespace Daltaria.BackwardCompatibility.Decryption_1._10
             }
 
             if (daltariaFileDecryptor.fileVersion.Equals(FileVersion.version_1) &&
-                daltariaFileDecryptor.GetDaltariaPlainMetadata().IsTracking)
+                daltariaFileDecryptor.GetDaltariaPlainMetadata().IsTracking &&
+                !String.IsNullOrEmpty(daltariaFileDecryptor.EncryptedMetadata_1?.DocumentID))
             {
                 RecordQueueHelper.AddDecryptionRecord(daltariaFileDecryptor.EncryptedMetadata_1.DocumentID, output_path);
                 return daltariaFileDecryptor.GetDaltariaPlainMetadata().Extension;

@@ -283,7 +283,7 @@ namespace Daltaria.UserInterface.IntegrityWindow.Models
 				Thread.Sleep(100);
 			}
 			//Pokazanie Progress na front.
-			Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
+			System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
 			{
 				ProgressBarSteps = DecryptionProgressStatus.StepsToComplete;
 				ProgressBarVisible = true;
@@ -293,7 +293,7 @@ namespace Daltaria.UserInterface.IntegrityWindow.Models
 			{
 				if (progressBarStepsDone != DecryptionProgressStatus.StepsCompleted)
 				{
-					Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
+					System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
 					{
 						ProgressBarStepsDone = DecryptionProgressStatus.StepsCompleted;
 					}));
