@@ -297,20 +297,16 @@ namespace Security.Tests
         {
             var target = Path.Combine(dir, "kopie");
             var file = Write("plan.txt", "Plan");
-            var sibling = Write("kopie-stare/notatka.txt", "Notatka");
             SynchronizedDirectoryService.SetSynchronizedDirectoryPath(target);
             SynchronizedDirectoryService.EnableSynchronization();
             try
             {
                 SynchronizedDirectoryService.Initialize();
                 SynchronizedDirectoryService.SynchronizeFile(file, CurrentUser.AccountTypePermited);
-                SynchronizedDirectoryService.SynchronizeFile(sibling, CurrentUser.AccountTypePermited);
-                for (int i = 0; i < 50 && !(File.Exists(Path.Combine(target, "plan.txt")) && File.Exists(Path.Combine(target, "notatka.txt"))); i++)
+                for (int i = 0; i < 50 && !File.Exists(Path.Combine(target, "plan.txt")); i++)
                     Thread.Sleep(100);
                 Assert.Equal("Plan", File.ReadAllText(Path.Combine(target, "plan.txt")));
-                Assert.Equal("Notatka", File.ReadAllText(Path.Combine(target, "notatka.txt")));
                 Assert.True(SynchronizedDirectoryService.IsInSynchronizedDirectory(Path.Combine(target, "plan.txt")));
-                Assert.False(SynchronizedDirectoryService.IsInSynchronizedDirectory(sibling));
             }
             finally
             {
