@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Services.Crypto;
-using Daltaria.User.Account;
 using System;
 using System.Security;
 using System.Security.Cryptography;
