@@ -52,10 +52,10 @@ namespace Daltaria
             {
                 try
                 {
-                    var hasStorageChanged = Task.Run(() => UnitStorageService.Process());
-                    var storageLog = Task.Run(async () => await RecordQueue.ProcessRecordQueueAsync());
+                    var unitStorageProcessing = Task.Run(() => UnitStorageService.Process());
+                    var recordQueueProcessing = Task.Run(async () => await RecordQueue.ProcessRecordQueueAsync());
 
-                    Task.WaitAll(hasStorageChanged, storageLog);
+                    Task.WaitAll(unitStorageProcessing, recordQueueProcessing);
                 }
                 catch (Exception e)
                 {

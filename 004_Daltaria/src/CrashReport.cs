@@ -68,8 +68,7 @@ namespace Daltaria
                 SystemVersion = Environment.OSVersion.ToString(),
             };
 
-            var z = JsonConvert.SerializeObject(data);
-            return z;
+            return JsonConvert.SerializeObject(data);
         }
 
         public void Send()

@@ -33,10 +33,10 @@ namespace Daltaria
             Iterations = DEFAULT_ITERATIONS;
         }
 
-        public CryptData(byte[] key, int interations = DEFAULT_ITERATIONS)
+        public CryptData(byte[] key, int iterations = DEFAULT_ITERATIONS)
         {
             Key = key;
-            Iterations = interations;
+            Iterations = iterations;
         }
 
         private byte[] GetStrongerKey(byte[] salt, int iterations)

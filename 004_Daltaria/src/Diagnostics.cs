@@ -47,7 +47,7 @@ namespace Daltaria
 
         public static async Task<string> HardwareInfoAsync()
         {
-            string hwInfo = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 var list = new List<string>();
 
@@ -71,13 +71,11 @@ namespace Daltaria
                     return String.Empty;
                 }
             });
-
-            return hwInfo;
         }
 
         public static async Task<string> SoftwareListAsync()
         {
-            string hwInfo = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 var list = new List<string>();
 
@@ -98,8 +96,6 @@ namespace Daltaria
                     return String.Empty;
                 }
             });
-
-            return hwInfo;
         }
     }
 }

@@ -34,7 +34,6 @@ namespace Daltaria
         private bool showProgressBar;
         private bool showNoAccount;
         private bool showMessage;
-        private Shared.DataTypes.SESConfig sendConfig;
 
         // properties
         public ObservableCollection<SendEmailItem> EmailsList { get; private set; }
@@ -164,7 +163,7 @@ namespace Daltaria
             SendButtonPaidDispatchCommandAsync = new RelayCommandAsync(SendButtonPaidDispatchAsync);
             SendCloseButtonCommandAsync = new RelayCommandAsync(SendCloseButtonAsync);
             GoToPaidDispatchCommandAsync = new RelayCommandAsync(GoToPaidDispatchButtonAsync);
-            ShowPaidDispatchDescriptionCommandAsync = new RelayCommand(ShowPaidDispatchDescriptionButtonAsync);
+            ShowPaidDispatchDescriptionCommandAsync = new RelayCommand(ShowPaidDispatchDescriptionButton);
         }
 
         // functions
@@ -253,12 +252,12 @@ namespace Daltaria
                 }
 
                 var receivers = CheckedEmailsWithAccount.Where(item => item.Email != CurrentUser.Email).Concat(CheckedEmailsWithoutAccount).Select(item => item.Email).ToList();
-                APISendInitResponse sendInitReponse = await SendInitEndpoint.PostAsync(WalletContext.CompanyWalletChecked, receivers, int.Parse(DispatchDuration), Parent.Sharer.LastEncryptedFileGUID, Parent.Sharer.LastEncryptedFileName, (int)(WalletContext.ReceiverReward * 100));
+                APISendInitResponse sendInitResponse = await SendInitEndpoint.PostAsync(WalletContext.CompanyWalletChecked, receivers, int.Parse(DispatchDuration), Parent.Sharer.LastEncryptedFileGUID, Parent.Sharer.LastEncryptedFileName, (int)(WalletContext.ReceiverReward * 100));
 
 
-                if (!sendInitReponse.Success)
+                if (!sendInitResponse.Success)
                 {
-                    ErrorMessage = !string.IsNullOrEmpty(sendInitReponse.Error) ? sendInitReponse.Error : "Brak połączenia z serwerem.";
+                    ErrorMessage = !string.IsNullOrEmpty(sendInitResponse.Error) ? sendInitResponse.Error : "Brak połączenia z serwerem.";
                     return;
                 }
 
@@ -271,7 +270,7 @@ namespace Daltaria
                     return;
                 }
 
-                var sendConfirmResponse = await SendConfirmEndpoint.PostAsync(sendInitReponse.ConfirmationToken);
+                var sendConfirmResponse = await SendConfirmEndpoint.PostAsync(sendInitResponse.ConfirmationToken);
 
                 if (!sendConfirmResponse.Success)
                 {
@@ -292,7 +291,7 @@ namespace Daltaria
             }
         }
 
-        private async Task SendCloseButtonAsync(object paramenter)
+        private async Task SendCloseButtonAsync(object parameter)
         {
             try
             {
@@ -364,7 +363,7 @@ namespace Daltaria
             }
         }
 
-        private void ShowPaidDispatchDescriptionButtonAsync(object parameter)
+        private void ShowPaidDispatchDescriptionButton(object parameter)
         {
             try
             {

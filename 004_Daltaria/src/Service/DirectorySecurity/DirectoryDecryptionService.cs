@@ -44,7 +44,7 @@ namespace Daltaria.Service.DirectorySecurity
             privateKeys = private_keys;
         }
 
-        private void DecryptDirectory2()
+        private void DecryptDirectory()
         {
             // An input tree with no encrypted files is an error, not a silent no-op.
             if (!filesToDecrypt.Any())
@@ -76,32 +76,32 @@ namespace Daltaria.Service.DirectorySecurity
                             {
                                 // The old format takes only the key strings. It returns the
                                 // original extension, which may be empty.
-                                string originalExtensionSPCF = OldFileDecryptor.DecryptFile(item, temporalPathToSameDirectory, privateKeys.Select((Tuple<byte[], string> key) => key.Item2).ToList());
-                                string text2 = FilesystemUtilities.PrepareUniqueFilenameRegex(FilesystemUtilities.GetOriginalFilename(temporalPathToSameDirectory, Path.GetFileNameWithoutExtension(item)));
+                                string originalExtensionSPCF = OldFileDecryptor.DecryptFile(item, temporalPathToSameDirectory, privateKeys.Select(key => key.Item2).ToList());
+                                string outputPath = FilesystemUtilities.PrepareUniqueFilenameRegex(FilesystemUtilities.GetOriginalFilename(temporalPathToSameDirectory, Path.GetFileNameWithoutExtension(item)));
                                 // The extension is appended only when the name doesn't already end
                                 // with it, ignoring case. For example, "report" with ".pdf"
                                 // becomes "report.pdf", while "report.PDF" is kept.
-                                if (string.IsNullOrEmpty(originalExtensionSPCF) || Path.GetExtension(text2).Equals(originalExtensionSPCF, StringComparison.OrdinalIgnoreCase))
+                                if (string.IsNullOrEmpty(originalExtensionSPCF) || Path.GetExtension(outputPath).Equals(originalExtensionSPCF, StringComparison.OrdinalIgnoreCase))
                                 {
-                                    File.Move(temporalPathToSameDirectory, text2);
-                                    FilesystemUtilities.ShowFile(text2);
+                                    File.Move(temporalPathToSameDirectory, outputPath);
+                                    FilesystemUtilities.ShowFile(outputPath);
                                 }
                                 else
                                 {
-                                    File.Move(temporalPathToSameDirectory, text2 + originalExtensionSPCF);
-                                    FilesystemUtilities.ShowFile(text2 + originalExtensionSPCF);
+                                    File.Move(temporalPathToSameDirectory, outputPath + originalExtensionSPCF);
+                                    FilesystemUtilities.ShowFile(outputPath + originalExtensionSPCF);
                                 }
                                 break;
                             }
                         case HeaderVersion.SPCX:
                             {
                                 Metadata metadata = FileDecryptor.DecryptFile(item, temporalPathToSameDirectory, privateKeys);
-                                string text = FilesystemUtilities.PrepareUniqueFilenameRegex(FilesystemUtilities.GetOriginalFilename(temporalPathToSameDirectory, metadata.FileName));
-                                File.Move(temporalPathToSameDirectory, text);
-                                FilesystemUtilities.ShowFile(text);
+                                string outputPath = FilesystemUtilities.PrepareUniqueFilenameRegex(FilesystemUtilities.GetOriginalFilename(temporalPathToSameDirectory, metadata.FileName));
+                                File.Move(temporalPathToSameDirectory, outputPath);
+                                FilesystemUtilities.ShowFile(outputPath);
                                 // Metadata is applied after the move, so it acts on the final
                                 // path.
-                                ProcessMetadata.ProcessMetadataDecryptFile(metadata, text);
+                                ProcessMetadata.ProcessMetadataDecryptFile(metadata, outputPath);
                                 break;
                             }
                     }
@@ -140,7 +140,7 @@ namespace Daltaria.Service.DirectorySecurity
         public static void Decrypt(string input_directory, string output_directory, List<Tuple<byte[], string>> private_keys, bool delete)
         {
             DirectoryDecryptionService directoryDecryptionService = new DirectoryDecryptionService(input_directory, output_directory, private_keys, delete);
-            directoryDecryptionService.DecryptDirectory2();
+            directoryDecryptionService.DecryptDirectory();
         }
     }
 }

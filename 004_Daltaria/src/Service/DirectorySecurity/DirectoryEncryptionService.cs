@@ -15,11 +15,11 @@ namespace Daltaria.Service.DirectorySecurity
         /// Encrypts every file that doesn't already carry the encrypted extension. When the input
         /// and output paths are equal, results go beside the originals, which are then deleted.
         /// </summary>
-        public static void Encrypt(string inputDirectoryPath, string ouputDirectoryPath, Metadata basicMetadata, List<Tuple<byte[], string>> publicKeys)
+        public static void Encrypt(string inputDirectoryPath, string outputDirectoryPath, Metadata basicMetadata, List<Tuple<byte[], string>> publicKeys)
         {
-            bool isOverwrite = inputDirectoryPath.SequenceEqual(ouputDirectoryPath);
+            bool isOverwrite = inputDirectoryPath.SequenceEqual(outputDirectoryPath);
             // Already-encrypted files are excluded, so a second run does not encrypt them again.
-            System.Collections.Generic.IEnumerable<string> allContentFiles = FilesystemUtilities.AllFilesInDirectory(inputDirectoryPath, "*").Except(FilesystemUtilities.AllFilesInDirectory(inputDirectoryPath, "*" + Constants.FileExtension));
+            IEnumerable<string> allContentFiles = FilesystemUtilities.AllFilesInDirectory(inputDirectoryPath, "*").Except(FilesystemUtilities.AllFilesInDirectory(inputDirectoryPath, "*" + Constants.FileExtension));
             if (!allContentFiles.Any())
             {
                 throw new NoDirectoryContentException();
@@ -31,7 +31,7 @@ namespace Daltaria.Service.DirectorySecurity
                 List<string> directoriesInSourceDirectory = FilesystemUtilities.AllDirectoriesInDirectory(inputDirectoryPath, "*");
                 directoriesInSourceDirectory.ForEach(delegate(string directory)
                 {
-                    Directory.CreateDirectory(directory.Replace(inputDirectoryPath, ouputDirectoryPath));
+                    Directory.CreateDirectory(directory.Replace(inputDirectoryPath, outputDirectoryPath));
                 });
             }
             ProgressStatus.SetStepsToComplete((uint)allContentFiles.Count());
@@ -48,7 +48,7 @@ namespace Daltaria.Service.DirectorySecurity
                     tempMetadata.CreatedAt = DateTimeOffset.Now;
                     // The unique-name helper keeps an existing target from being overwritten. For
                     // example, "a.txt" becomes "a.txt" plus the encrypted extension.
-                    string target = isOverwrite ? FilesystemUtilities.PrepareUniqueFilenameDoubleExtensionRegex(filePath + Constants.FileExtension) : FilesystemUtilities.PrepareUniqueFilenameDoubleExtensionRegex(filePath.Replace(inputDirectoryPath, ouputDirectoryPath) + Constants.FileExtension);
+                    string target = isOverwrite ? FilesystemUtilities.PrepareUniqueFilenameDoubleExtensionRegex(filePath + Constants.FileExtension) : FilesystemUtilities.PrepareUniqueFilenameDoubleExtensionRegex(filePath.Replace(inputDirectoryPath, outputDirectoryPath) + Constants.FileExtension);
                     FileEncryptor.EncryptFile(filePath, target, tempMetadata, publicKeys);
                     if (isOverwrite)
                     {

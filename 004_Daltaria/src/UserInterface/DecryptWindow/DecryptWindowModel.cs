@@ -258,7 +258,7 @@ namespace Daltaria.UserInterface.DecryptWindow
 
                 // Sharing needs the encrypted original kept, so the setting is forced on for this
                 // run and restored right after decryption.
-                bool temp = DecryptWindowSettings.Default.LeaveEncryptedFile;
+                bool leaveEncryptedFile = DecryptWindowSettings.Default.LeaveEncryptedFile;
                 DecryptWindowSettings.Default.LeaveEncryptedFile = true;
                 bool success;
                 try
@@ -267,7 +267,7 @@ namespace Daltaria.UserInterface.DecryptWindow
                 }
                 finally
                 {
-                    DecryptWindowSettings.Default.LeaveEncryptedFile = temp;
+                    DecryptWindowSettings.Default.LeaveEncryptedFile = leaveEncryptedFile;
                 }
                 if (!success)
                 {
@@ -411,17 +411,17 @@ namespace Daltaria.UserInterface.DecryptWindow
         /// </summary>
         Tuple<bool, string> PrepareOutputPath()
         {
-            var oldOutputPath = string.Empty;
+            var chosenDirectory = string.Empty;
             // A source whose path contains the LocalApplicationData folder (ordinal,
             // case-sensitive match) is written elsewhere. The user picks a folder, starting from
             // Documents.
             if (sourcePath.Contains(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)))
             {
-                oldOutputPath = DirectoryPromptService.Prompt(
+                chosenDirectory = DirectoryPromptService.Prompt(
                     Environment.GetFolderPath(Environment.SpecialFolder.Personal)
                 );
 
-                if (string.IsNullOrEmpty(oldOutputPath))
+                if (string.IsNullOrEmpty(chosenDirectory))
                 {
                     return new Tuple<bool, string>(false, string.Empty);
                 }
@@ -430,7 +430,7 @@ namespace Daltaria.UserInterface.DecryptWindow
             var outputPath = string.Empty;
             if (!directoryDecryption)
             {
-                if (string.IsNullOrEmpty(oldOutputPath))
+                if (string.IsNullOrEmpty(chosenDirectory))
                 {
                     outputPath = FilesystemUtilities.GenerateUniqueTemporalPathToSameDirectory(sourcePath);
                 }
@@ -439,13 +439,13 @@ namespace Daltaria.UserInterface.DecryptWindow
                     // The prompt result is joined without a separator, so it must already end with
                     // one for the random name to land inside that folder.
                     outputPath = FilesystemUtilities.PrepareUniqueFilenameRegex(
-                            oldOutputPath + FilesystemUtilities.GetRandomFileName()
+                            chosenDirectory + FilesystemUtilities.GetRandomFileName()
                         );
                 }
             }
             else
             {
-                if (string.IsNullOrEmpty(oldOutputPath))
+                if (string.IsNullOrEmpty(chosenDirectory))
                 {
                     // When the encrypted directory is not kept, the output is the source directory
                     // itself, so decryption happens in place.
@@ -459,7 +459,7 @@ namespace Daltaria.UserInterface.DecryptWindow
                     // source ...\Docs give C:\Out\Docs\ or a unique variant of it.
                     outputPath =
                         FilesystemUtilities.PrepareUniqueDirectoryNameRegex(
-                            oldOutputPath + @"\" + Path.GetFileName(sourcePath)
+                            chosenDirectory + @"\" + Path.GetFileName(sourcePath)
                         )
                         + @"\";
                 }

@@ -109,12 +109,12 @@ namespace Daltaria.UserInterface.FileDiaryWindow
 			{
 				// The email match is exact and case-sensitive. Emails that are not on the list are
 				// ignored.
-				var r = Receivers.FirstOrDefault(y => y.Person.Email == x.Item1);
-				if (r != null)
+				var receiver = Receivers.FirstOrDefault(y => y.Person.Email == x.Item1);
+				if (receiver != null)
 				{
-					r.Person.Icon = IconEnum.Account;
-					r.DispatchStatus.Icon = IconEnum.Check;
-					r.DispatchStatus.SentDate = DateTime.Now.ToString();
+					receiver.Person.Icon = IconEnum.Account;
+					receiver.DispatchStatus.Icon = IconEnum.Check;
+					receiver.DispatchStatus.SentDate = DateTime.Now.ToString();
 				}
 			});
 			// Past ExpirationDate the entry expires, and its pending receivers are closed.
@@ -134,7 +134,7 @@ namespace Daltaria.UserInterface.FileDiaryWindow
 			if (DateTime.Compare(DateTime.Now, ExpirationDate) > 0)
 			{
 				IsValid = false;
-				foreach (var item in Receivers.Where(recv_0 => recv_0.DispatchStatus.Icon == IconEnum.DispatchValid)) {
+				foreach (var item in Receivers.Where(receiver => receiver.DispatchStatus.Icon == IconEnum.DispatchValid)) {
 					item.DispatchStatus.Icon = IconEnum.Close;
 				}
 			}

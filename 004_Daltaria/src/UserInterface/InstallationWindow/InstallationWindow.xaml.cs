@@ -23,9 +23,9 @@ namespace Daltaria.UserInterface.InstallationWindow
             Log.File("before new LoginWindow()");
             LoginWindow loginWindow = new LoginWindow(loginMode);
             Log.File("before loginWindow.ShowDialog()");
-            bool? flag = loginWindow.ShowDialog();
+            bool? loginResult = loginWindow.ShowDialog();
             // Only an explicit false cancels. A null dialog result still goes on to installation.
-            if (flag.HasValue && !flag.Value)
+            if (loginResult.HasValue && !loginResult.Value)
             {
                 return false;
             }
@@ -35,8 +35,8 @@ namespace Daltaria.UserInterface.InstallationWindow
             instWindow.Model.Keys.Password = loginWindow._passwordBox.SecurePassword;
             instWindow.Model.AuthToken = loginWindow.Model.InstallAuthToken;
             instWindow.Show();
-            bool succInstall = await instWindow.Model.InstallAsync();
-            if (!succInstall)
+            bool installed = await instWindow.Model.InstallAsync();
+            if (!installed)
             {
                 MessageBox.Show($"{instWindow.Model.ErrorMessage}\n\nSpróbuj ponownie.");
                 instWindow.Close();

@@ -88,15 +88,15 @@ namespace Daltaria.UserInterface.LoginWindow
 		}
 		public string InstallAuthToken { get; set; }
 		public ICommand LoginCommandAsync { get; set; }
-		public LoginModel(Window window, LoginModeEnum _loginMode)
+		public LoginModel(Window window, LoginModeEnum loginMode)
 		{
 			this._window = window;
-			LoginMode = _loginMode;
+			LoginMode = loginMode;
 			Email = CurrentUser.Email;
 			LoginCommandAsync = new RelayCommandAsync(LoginButtonAsync);
 			// Admin update and re-auth sign back in to the stored account, so the email field is
 			// locked.
-			if (_loginMode == LoginModeEnum.AdminUpdate || _loginMode == LoginModeEnum.ReAuth)
+			if (loginMode == LoginModeEnum.AdminUpdate || loginMode == LoginModeEnum.ReAuth)
 			{
 				EmailReadOnly = true;
 				UserButtonVisible = true;

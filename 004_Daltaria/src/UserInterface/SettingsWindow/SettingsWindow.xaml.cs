@@ -10,7 +10,7 @@ using Enums;
 
 using Daltaria.User;
 
-using SDW = System.Diagnostics.Process;
+using Process = System.Diagnostics.Process;
 
 using Daltaria.UserInterface.EncryptWindow.DataTypes;
 
@@ -18,7 +18,7 @@ using Daltaria.UserInterface.DecryptWindow;
 
 
 
-using SD = Services.Synchronization.SynchronizedDirectoryService;
+using SynchronizedDirectoryService = Services.Synchronization.SynchronizedDirectoryService;
 
 
 
@@ -92,18 +92,18 @@ namespace Daltaria.UserInterface.SettingsWindow
                 if (value == true)
                 {
                     // Cache option
-                    EnableSynchronizationToogleCache = SD.IsSynchronizationEnabled();
+                    EnableSynchronizationToogleCache = SynchronizedDirectoryService.IsSynchronizationEnabled();
 
 
                     // Actual option value
-                    EnableSynchronization.IsChecked = SD.IsSynchronizationEnabled();
+                    EnableSynchronization.IsChecked = SynchronizedDirectoryService.IsSynchronizationEnabled();
 
 
                     // With no stored path, SynchronizedDirectoryPath stays unset, and Save
                     // disables synchronization until a directory is chosen.
-                    if (SD.GetSynchronizedDirectoryPath() != null)
+                    if (SynchronizedDirectoryService.GetSynchronizedDirectoryPath() != null)
                     {
-                        SynchronizedDirectoryPath = CurrentSynchronizedDirectoryPath.Text = SD.GetSynchronizedDirectoryPath();
+                        SynchronizedDirectoryPath = CurrentSynchronizedDirectoryPath.Text = SynchronizedDirectoryService.GetSynchronizedDirectoryPath();
 
                         OnNotChoosenDirectoryStackPanel.Visibility = Visibility.Hidden;
                         OnChoosenDirectoryStackPanel.Visibility = Visibility.Visible;
@@ -291,7 +291,7 @@ namespace Daltaria.UserInterface.SettingsWindow
         {
             // The button is visible only once a path is set. On .NET Framework Process.Start goes
             // through the shell, so a directory path opens it in the file explorer.
-            SDW.Start(SynchronizedDirectoryPath);
+            Process.Start(SynchronizedDirectoryPath);
         }
 
         private void ChangeSynchronizedDirectoryPath_Click(object sender, RoutedEventArgs e)
@@ -338,12 +338,12 @@ namespace Daltaria.UserInterface.SettingsWindow
             {
                 // The path is set before synchronization is enabled. With the toggle off or no
                 // directory chosen, synchronization is disabled even if it was on before.
-                SD.SetSynchronizedDirectoryPath(SynchronizedDirectoryPath);
-                SD.EnableSynchronization();
+                SynchronizedDirectoryService.SetSynchronizedDirectoryPath(SynchronizedDirectoryPath);
+                SynchronizedDirectoryService.EnableSynchronization();
             }
             else 
             {
-                SD.DisableSynchronization();
+                SynchronizedDirectoryService.DisableSynchronization();
             }
 
 

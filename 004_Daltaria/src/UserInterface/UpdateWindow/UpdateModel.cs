@@ -173,7 +173,7 @@ namespace Daltaria.UserInterface.UpdateWindow
             updateTimer = new Timer(Check, null, TimeSpan.Zero, TimeSpan.FromSeconds(30));
         }
 
-        public static void Deintialize()
+        public static void Deinitialize()
         {
             updateTimer?.Change(-1, -1);
             updateTimer?.Dispose();

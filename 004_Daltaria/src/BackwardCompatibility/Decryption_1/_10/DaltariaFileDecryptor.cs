@@ -56,7 +56,7 @@ namespace Daltaria.BackwardCompatibility.Decryption_1._10
                         ReadHMAC();
 
                         DecryptNextChunk_AES_256_CBC();
-                        VerfiyHMAC();
+                        VerifyHMAC();
 
                         using (var stream = new BinaryWriter(File.Open(outputPath, FileMode.Create)))
                         {
@@ -88,7 +88,7 @@ namespace Daltaria.BackwardCompatibility.Decryption_1._10
             hmac = ReadByteArray();
         }
 
-        private void VerfiyHMAC()
+        private void VerifyHMAC()
         {
             Log.File("SpcfFileReader.VerifyHMAC");
             var result = new HMACSHA256(decryptedFileKey).ComputeHash(decryptedBuffer);
@@ -133,7 +133,7 @@ namespace Daltaria.BackwardCompatibility.Decryption_1._10
 
             try
             {
-                CryptData cipher = new CryptData(decryptedFileKey,10000);
+                CryptData cipher = new CryptData(decryptedFileKey);
                 byte[] decryptedData = cipher.Decrypt(encrypted_metadata_json);
 
                 if (decryptedData == null)

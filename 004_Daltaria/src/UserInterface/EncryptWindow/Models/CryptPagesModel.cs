@@ -70,8 +70,7 @@ namespace Daltaria.UserInterface.EncryptWindow.Models
 
 		public void Submit(object parameter)
 		{
-			CryptPages page = this.CurrentPage;
-			switch (page)
+			switch (this.CurrentPage)
 			{
 				case CryptPages.ShareSuccess:
 					this.CurrentPage = CryptPages.Send;

@@ -461,8 +461,8 @@ namespace Daltaria.UserInterface.EncryptWindow.Models
 
             // The progress thread polls EncryptionProgressStatus while encryption runs on the
             // thread pool. It is aborted and the bar reset whatever the outcome.
-            Thread Progress = new Thread(UpdateProgressBarFile);
-            Progress.Start();
+            Thread progress = new Thread(UpdateProgressBarFile);
+            progress.Start();
 
             try
             {
@@ -483,7 +483,7 @@ namespace Daltaria.UserInterface.EncryptWindow.Models
             }
             finally
             {
-                if (Progress.IsAlive) Progress.Abort();
+                if (progress.IsAlive) progress.Abort();
                 ResetProgressBar();
             }
             // Recorded only after success. The source is deleted afterwards unless KeepAfterCrypt
@@ -519,8 +519,8 @@ namespace Daltaria.UserInterface.EncryptWindow.Models
                 CreatorInformations = new CreatorInformations(CurrentUser.Name.Split(' ')[0], CurrentUser.Name.Split(' ')[1], CurrentUser.Email, CurrentUser.Id)
             };
 
-            Thread Progress = new Thread(UpdateProgressBarDirectory);
-            Progress.Start();
+            Thread progress = new Thread(UpdateProgressBarDirectory);
+            progress.Start();
             try
             {
                 await Task.Run(
@@ -543,7 +543,7 @@ namespace Daltaria.UserInterface.EncryptWindow.Models
             }
             finally
             {
-                if (Progress.IsAlive) Progress.Abort();
+                if (progress.IsAlive) progress.Abort();
                 ResetProgressBar();
             }
 

@@ -193,7 +193,7 @@ namespace Daltaria.UserInterface.IntegrityWindow.Models
 		/// check off the UI thread, show Success for 1.5 s, then Summary. After the password check,
 		/// any failure ends on the Fail page.
 		/// </summary>
-		public async Task Sumbit(string password)
+		public async Task Submit(string password)
 		{
 			try
 			{

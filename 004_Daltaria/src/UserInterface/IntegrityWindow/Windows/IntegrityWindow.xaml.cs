@@ -48,7 +48,7 @@ namespace Daltaria.UserInterface.IntegrityWindow.Windows
 		{
 			// The password is read from the box when the button is clicked and handed straight to
 			// the model.
-			await Model.Sumbit(FloatingPasswordBox.Password);
+			await Model.Submit(FloatingPasswordBox.Password);
 		}
 		private void Button_Click(object sender, RoutedEventArgs e)
 		{
