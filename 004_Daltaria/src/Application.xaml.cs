@@ -85,7 +85,7 @@ namespace Daltaria
 
         public static void CleanSettings()
         {
-            SerivcesSettingsManager.Reset();
+            ServicesSettingsManager.Reset();
 
             EncryptWindow.Default.Reset();
             EncryptWindow.Default.Save();

@@ -25,7 +25,7 @@ namespace Daltaria
             if (Config.Property.UpdateSettings)
             {
                 Config.Upgrade();
-                SerivcesSettingsManager.Upgrade();
+                ServicesSettingsManager.Upgrade();
                 Config.Property.UpdateSettings = false;
                 Config.Save();
             }

@@ -30,8 +30,6 @@ namespace Services.Crypto
 
 		private static EncryptedDataStruct CreateEncryptedStruct(string buffer, string pub_key)
 		{
-			EncryptedDataStruct es;
-
 			using (var rsa = new RSACryptoServiceProvider())
 			{
 				rsa.FromXmlString(pub_key);
@@ -39,10 +37,8 @@ namespace Services.Crypto
 				var key = CryptoUtilities.GenerateCryptoSecureRandomBytes(32);
 				var iv = CryptoUtilities.GenerateCryptoSecureRandomBytes(16 /*bytes*/);
 
-				es = new EncryptedDataStruct(rsa.Encrypt(key, true), iv, AESEncryptionService.Encrypt(System.Text.Encoding.Unicode.GetBytes(buffer), key, iv));
+				return new EncryptedDataStruct(rsa.Encrypt(key, true), iv, AESEncryptionService.Encrypt(System.Text.Encoding.Unicode.GetBytes(buffer), key, iv));
 			}
-
-			return es;
 		}
 
 		private static void WriteEncryptedStruct(string file_name, EncryptedDataStruct input)
@@ -66,12 +62,12 @@ namespace Services.Crypto
 
 	public static class ClassDecryptorService
 	{
-		public static Type Read<Type>(string file_path, string private_key)
+		public static T Read<T>(string file_path, string private_key)
 		{
 			if (!System.IO.File.Exists(file_path))
 				throw new Exception();
 
-			return Newtonsoft.Json.JsonConvert.DeserializeObject<Type>(DecryptEncryptedStruct(ReadEncryptedData(file_path), private_key));
+			return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(DecryptEncryptedStruct(ReadEncryptedData(file_path), private_key));
 		}
 
 		private static string DecryptEncryptedStruct(EncryptedDataStruct input, string private_key)

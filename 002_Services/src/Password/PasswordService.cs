@@ -11,7 +11,7 @@ namespace Services.Password
 	{
 		public static string HashForLogin(string email, string password)
 		{
-			return BitConverter.ToString(Pbkdf2.ComputeDerivedKey(new HMACSHA512(Encoding.UTF8.GetBytes(password)), Encoding.UTF8.GetBytes(email.ToLower()), 10, 64)).Replace("-", String.Empty).ToLower();
+			return BitConverter.ToString(Pbkdf2.ComputeDerivedKey(new HMACSHA512(Encoding.UTF8.GetBytes(password)), Encoding.UTF8.GetBytes(email.ToLower()), Constants.PBKDF2_LOGIN_ITERATIONS, Constants.PBKDF2_LOGIN_KEY_LENGTH)).Replace("-", String.Empty).ToLower();
 		}
 
 		/// <summary>

@@ -45,7 +45,7 @@ namespace Services.Sharing
 
 		public async Task Process()
 		{
-			using (var keyStorageContext = new LocalPublicKeysStorageContex())
+			using (var keyStorageContext = new LocalPublicKeysStorageContext())
 			{
 				var keysFromStorage = keyStorageContext.LocalPublicRSAKeys.Where(x => CanNotEncryptFor.Contains(x.EmailAddress) && (!string.IsNullOrEmpty(x.CompanyRSAKey) || !string.IsNullOrEmpty(x.PersonalRSAKey))).ToList();
 

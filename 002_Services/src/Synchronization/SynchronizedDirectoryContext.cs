@@ -34,7 +34,7 @@ namespace Services.Synchronization
         {
             // The target name is made unique from the source base name and extension so that
             // existing copies are not overwritten.
-            FilesystemUtilities.FastFileCopy(file_path, FilesystemUtilities.PrepareUniqueFilename(@TargetDirectoryPath + "\\" + Path.GetFileNameWithoutExtension(file_path), Path.GetExtension(file_path)));
+            FilesystemUtilities.FastFileCopy(file_path, FilesystemUtilities.PrepareUniqueFilename(TargetDirectoryPath + "\\" + Path.GetFileNameWithoutExtension(file_path), Path.GetExtension(file_path)));
         }
     }
 }

@@ -11,11 +11,11 @@ namespace Services.Wallet
         /// </summary>
         public static async Task<Tuple<bool, WalletContext>> CreateNewWalletContext()
         {
-            var waleltContext = new WalletContext();
+            var walletContext = new WalletContext();
 
-            return await waleltContext.Initialize()
-                ? new Tuple<bool, WalletContext>(true, waleltContext)
-                : new Tuple<bool, WalletContext>(false, waleltContext);
+            return await walletContext.Initialize()
+                ? new Tuple<bool, WalletContext>(true, walletContext)
+                : new Tuple<bool, WalletContext>(false, walletContext);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Services
     /// <summary>
     /// Applies the same upgrade or reset to every settings group, saving each one before moving on.
     /// </summary>
-    public static class SerivcesSettingsManager
+    public static class ServicesSettingsManager
     {
         public static PasswordServiceSettings PasswordServiceSettings { get => PasswordServiceSettings.Default; }
         public static SynchronizedDirectoryServiceSettings SynchronizedDirectoryServiceSettings { get => SynchronizedDirectoryServiceSettings.Default; }

@@ -6,11 +6,11 @@ namespace Services.Sharing
     /// <summary>
     /// A list of stored public keys per user, with nothing to release on Dispose.
     /// </summary>
-    public class LocalPublicKeysStorageContex : IDisposable
+    public class LocalPublicKeysStorageContext : IDisposable
     {
         public List<LocalPublicKeysStorageItem> LocalPublicRSAKeys { get; set; }
 
-        public LocalPublicKeysStorageContex()
+        public LocalPublicKeysStorageContext()
         {
             LocalPublicRSAKeys = new List<LocalPublicKeysStorageItem>();
         }
