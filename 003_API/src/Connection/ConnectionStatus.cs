@@ -101,7 +101,7 @@ namespace API.Connection
             }
             set
             {
-                this["Offline"] = (bool)value;
+                this["Offline"] = value;
             }
         }
 
@@ -116,7 +116,7 @@ namespace API.Connection
             }
             set
             {
-                this["NeedAuthentication"] = (bool)value;
+                this["NeedAuthentication"] = value;
             }
         }
 

@@ -11,13 +11,12 @@ namespace API.Endpoints
         /// <summary>
         /// Authorized by upload_token instead of the stored session token. Each key pair is sent
         /// only when both halves are non-empty, so a single half is silently dropped.
-        /// company_personal fills the company public key field.
         /// </summary>
         public static async Task<APIUploadResponse> PostAsync(
             string upload_token,
             string personal_public,
             string personal_private,
-            string company_personal,
+            string company_public,
             string company_private
         )
         {
@@ -29,9 +28,9 @@ namespace API.Endpoints
                 fields.Add("keys[personal][private]", personal_private);
             }
 
-            if (!string.IsNullOrEmpty(company_personal) && !string.IsNullOrEmpty(company_private))
+            if (!string.IsNullOrEmpty(company_public) && !string.IsNullOrEmpty(company_private))
             {
-                fields.Add("keys[company][public]", company_personal);
+                fields.Add("keys[company][public]", company_public);
                 fields.Add("keys[company][private]", company_private);
             }
 
