@@ -103,7 +103,7 @@ namespace NortaRia.FileDecryptionSchemas
 
                     if (!access_granted)
                     {
-                        var cey = reader.ReadBytes(keyLen);
+                        var encryptedKey = reader.ReadBytes(keyLen);
 
                         foreach (var item in privateKeys)
                         {
@@ -116,7 +116,7 @@ namespace NortaRia.FileDecryptionSchemas
                                     using var privateKey = new RSACryptoServiceProvider();
                                     privateKey.FromXmlString(item.Item2);
 
-                                    byte[] multikey = privateKey.Decrypt(cey, true);
+                                    byte[] multikey = privateKey.Decrypt(encryptedKey, true);
 
                                     // key||nonce is split using the same KEY_SIZE and NONCE_SIZE
                                     // that the encryptor used.

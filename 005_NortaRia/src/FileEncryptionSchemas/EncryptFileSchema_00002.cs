@@ -52,7 +52,7 @@ namespace NortaRia.FileEncryptionSchemas
                 // The head continues with an int entry count, then for each entry a short
                 // ciphertext length, 8 GUID bytes and the ciphertext. DiscoverKey reads back
                 // exactly this layout.
-                writer.Write((int)access_list.Count);
+                writer.Write(access_list.Count);
 
                 foreach (var item in access_list)
                 {
