@@ -1,4 +1,4 @@
-// Stand-in for the app's server, which cannot be had here: every route the API client (API)
+// Stand-in for the app's server, which cannot be had here: every route the API client (API/)
 // calls, with the form fields and headers it sends and answers in the shape of API.Responses.
 // State lives in memory, seeded from the file given as --accounts, else from accounts.json beside
 // it (every account on the Free plan with empty wallets); one line per request goes to stdout.
